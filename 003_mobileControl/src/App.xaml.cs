@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace mobileControl {
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : System.Windows.Application {
+    }
+}

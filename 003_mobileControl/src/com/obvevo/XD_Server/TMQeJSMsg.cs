@@ -1,0 +1,21 @@
+using System;
+
+namespace com.obvevo.XD_Server
+{
+    /// <summary>
+    /// Plain message record in which every field stays at its default until assigned.
+    /// </summary>
+    public class TMQeJSMsg
+    {
+        public DateTime TimeStamp;
+        public string Sender;
+        public string Receiver;
+        public string ReceiverIP;
+        public int TargetId;
+        public int ResponseId;
+        public string DoCmd;
+        public string MsgData;
+
+        public TMQeJSMsg() { }
+    }
+}
