@@ -16,11 +16,10 @@ namespace com.obvevo.XD_Server
                 string outQueue = XDServer.Default.OutQueue;
 
                 _queue = new MessageQueue(outQueue);
-                _queue.ReceiveCompleted += QueueReceiveCompleted;
                 _queue.Formatter = new XmlMessageFormatter(new[] { typeof(TMQeJSMsg) });
 
                 ServerCore.WriteLine("MS Queue Thread started");
-                _queue.BeginReceive();
+                _queue.BeginReceive(MessageQueue.InfiniteTimeout, null, QueueReceiveCompleted);
             }
             catch (Exception ex)
             {
@@ -65,12 +64,12 @@ namespace com.obvevo.XD_Server
             }
         }
         
-        private void QueueReceiveCompleted(object sender, ReceiveCompletedEventArgs e)
+        private void QueueReceiveCompleted(IAsyncResult asyncResult)
         {
             
             try
             {                
-                var msg = _queue.EndReceive(e.AsyncResult);
+                var msg = _queue.EndReceive(asyncResult);
                 if (msg.Body is TMQeJSMsg)
                 {                    
                     TMQeJSMsg tps = (TMQeJSMsg) msg.Body;
@@ -95,7 +94,7 @@ namespace com.obvevo.XD_Server
                     ServerCore.WriteLine(ex.Message);
                 }
             }            
-            _queue.BeginReceive();
+            _queue.BeginReceive(MessageQueue.InfiniteTimeout, null, QueueReceiveCompleted);
         }        
 
         public void SendMessage(TMQeJSMsg msg)

@@ -7,7 +7,9 @@ namespace com.obvevo.XD_Server
     {
         static void Main(String[] args)
         {
+            log4net.Config.XmlConfigurator.Configure();
             new ServerCore();
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         }
     }
 }
