@@ -2,9 +2,6 @@ using DataModel.Models;
 using DataModel.Import;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight;
-using General.Misc;
-using General.ViewModels;
-using General.Messages;
 using General.Interfaces;
 
 

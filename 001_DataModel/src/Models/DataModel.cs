@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data.Entity;
 using System.ComponentModel;
 using System.Threading;
-using Scrutinus.Localization;
 using DataModel.Localization;
 using System.Linq.Expressions;
 

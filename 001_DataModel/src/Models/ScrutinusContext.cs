@@ -1,6 +1,7 @@
 namespace DataModel.Models
 {
     using System;
+    using System.Collections.Generic;
     using System.Data.Entity;
     using System.Data.Entity.Validation;
     using System.Diagnostics;
@@ -187,6 +188,13 @@ namespace DataModel.Models
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
             modelBuilder.Conventions.Remove<System.Data.Entity.Infrastructure.IncludeMetadataConvention>();
+            // SQLite, which stands in for SQL Server Compact off Windows, has no image type.
+            if (Database.Connection.GetType().Name == "SQLiteConnection")
+            {
+                var blob = new System.Data.Entity.ModelConfiguration.Conventions.Convention();
+                blob.Properties<byte[]>().Configure(c => c.HasColumnType("blob"));
+                modelBuilder.Conventions.AddAfter<System.Data.Entity.ModelConfiguration.Conventions.ColumnAttributeConvention>(blob);
+            }
             modelBuilder.Configurations.Add(new DataModel.Models.Mapping.AgeGroupMap());
             modelBuilder.Configurations.Add(new DataModel.Models.Mapping.ClassMap());
             modelBuilder.Configurations.Add(new DataModel.Models.Mapping.CompetitionMap());
