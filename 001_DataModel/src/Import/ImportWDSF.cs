@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DataModel.Models;
 using System.IO;
+using System.Linq;
 
 namespace DataModel.Import
 {
@@ -24,16 +25,48 @@ namespace DataModel.Import
         }
 
         /// <summary>
-        /// Always returns null; rows are read and discarded.
+        /// Reads rows laid out as in the other importers: competition external id in field 0,
+        /// the four names in fields 4 to 7, country 8, region 9, "man_woman" MINs 10 and the start
+        /// number 11. Rows it cannot use are named in errorMessage and left out.
         /// </summary>
         public CheckImport Import( string file, ref string errorMessage)
         {
+            var competitions = _context.Competitions.ToList();
+            var couples = _context.Couples.ToList();
+            var result = new CheckImport { ToImport = new List<Participant>(), NewCouples = new List<Couple>() };
             var sr = new StreamReader( file, true );
+            var lineNumber = 0;
             while ( !sr.EndOfStream )
             {
                 var row = sr.ReadLine().Split( ';' );
+                lineNumber++;
+                if ( row.Length < 12 )
+                    continue;
+                result.TotalItems++;
+                var competition = competitions.FirstOrDefault( c => c.ExternalId == row[0] );
+                int number;
+                if ( competition == null || !int.TryParse( row[11], out number ) )
+                {
+                    errorMessage += string.Format( "Line {0}: {1}\r\n", lineNumber, competition == null ? "unknown competition " + row[0] : "no start number" );
+                    continue;
+                }
+                var couple = couples.FirstOrDefault( c => c.FirstMan == row[4] && c.LastMan == row[5] && c.FirstWoman == row[6] && c.LastWoman == row[7] );
+                if ( couple == null )
+                {
+                    var mins = row[10].Split( '_' );
+                    couple = new Couple { FirstMan = row[4], LastMan = row[5], FirstWoman = row[6], LastWoman = row[7], Country = row[8], Region = row[9], MINMan = mins[0], MINWoman = mins.Length > 1 ? mins[1] : "" };
+                    couples.Add( couple );
+                    result.NewCouples.Add( couple );
+                    result.NewItems++;
+                }
+                else
+                {
+                    result.ExistingItems++;
+                }
+                result.ToImport.Add( new Participant { Competition = competition, Couple = couple, Number = number, State = CoupleState.Dancing } );
             }
-            return null;
+            sr.Close();
+            return result;
         }
 
         /// <summary>
