@@ -30,10 +30,10 @@ namespace Tests
         }
 
         /// <summary>
-        /// A competition "C1" with two dances, one round of the given type, a judge, a chairman and
-        /// three participants numbered 11 to 13; couple 1 is Anton Albers / Anna Arndt.
+        /// A competition "C1" with the first dances, one round of the given type, a judge, a
+        /// chairman and participants numbered from 11; couple 1 is Anton Albers / Anna Arndt.
         /// </summary>
-        public static Competition AddCompetition(ScrutinusContext context, int roundTypeId = 1)
+        public static Competition AddCompetition(ScrutinusContext context, int roundTypeId = 1, int couples = 3, int dances = 2)
         {
             var competition = new Competition
             {
@@ -44,9 +44,9 @@ namespace Tests
             context.Competitions.Add(competition);
             var round = new Round { Number = 1, Competition = competition, RoundType = context.RoundTypes.Single(r => r.Id == roundTypeId) };
             competition.Rounds.Add(round);
-            foreach (var dance in context.Dances.Where(d => d.Id <= 2).ToList())
+            foreach (var dance in context.Dances.Where(d => d.Id <= dances).ToList())
                 round.DancesInRound.Add(new DanceInRound { Dance = dance, Round = round, SortOrder = dance.Id });
-            for (int i = 1; i <= 3; i++)
+            for (int i = 1; i <= couples; i++)
             {
                 var couple = new Couple { FirstMan = i == 1 ? "Anton" : "Man" + i, LastMan = "Albers", FirstWoman = "Anna", LastWoman = "Arndt", MINMan = "1", MINWoman = "2" };
                 competition.Participants.Add(new Participant { Competition = competition, Couple = couple, Number = 10 + i });

@@ -3,11 +3,17 @@ namespace General
     public class ReflectionHelper
     {
         /// <summary>
-        /// Ignores both arguments and always returns a fixed text.
+        /// The value at a dotted property path of the object, such as "Couple.LastMan", as text;
+        /// null when a step on the path is null.
         /// </summary>
         public static string GetPathValue(object obj, string path)
         {
-            return "Hello World";
+            foreach (var name in path.Split('.'))
+            {
+                obj = obj?.GetType().GetProperty(name).GetValue(obj, null);
+            }
+
+            return obj?.ToString();
         }
     }
 

@@ -131,11 +131,10 @@ namespace General.Razor
                 System.Diagnostics.Debug.WriteLine(generatedCode);
             }
 
-            // CodeBase is a file URI; stripping the scheme and flipping slashes turns it into a
-            // local path the compiler accepts.
+            // The assemblies are named by their local paths.
             var outputAssembly = new CompilerParameters(new[] { 
-                typeof(TransformTemplateEngine).Assembly.CodeBase.Replace("file:///","").Replace("/","\\"),
-                typeof(Qualified).Assembly.CodeBase.Replace("file:///","").Replace("/","\\")
+                typeof(TransformTemplateEngine).Assembly.Location,
+                typeof(Qualified).Assembly.Location
             }, outputAssemblyName);
             outputAssembly.ReferencedAssemblies.Add("System.dll");
             outputAssembly.ReferencedAssemblies.Add("System.Core.dll");

@@ -46,14 +46,13 @@ namespace General.WdsfApi
                 return _log.ToString();
            }
 
-            // Fetched once before registration, so couples registered in this call are not in this
-            // list.
+            // Fetched again after registration, so couples registered in this call are found.
             IList<ParticipantCouple> WdsfParticipants = _apiClient.GetCoupleParticipants(_wdsfId);
             // Officials are registered before results are built because each score carries the
             // official's external id.
             CheckOfficialsRegistered(round);
             CheckParticipantsRegistered(round,WdsfParticipants);
-            UpdateResults(round,WdsfParticipants);
+            UpdateResults(round,_apiClient.GetCoupleParticipants(_wdsfId));
           return _log.ToString();
       }
 
@@ -117,6 +116,8 @@ namespace General.WdsfApi
                               break;
                       }
                   }
+                  wdsfResult.Rounds.Add(wdsfRound);
+                  _apiClient.UpdateCoupleParticipant(wdsfResult);
               }
           }
    
@@ -127,9 +128,7 @@ namespace General.WdsfApi
           // Only officials with role 1 (adjudicators) give scores.
           foreach (OfficialInCompetition judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
           {
-              // The lookup does not filter by dance, so each dance gets the same marking for a
-              // judge.
-              Marking marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Id   
+              Marking marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Official.Id && m.Dance.Id == danceRound.Dance.Id
                                                                        && m.Round.Id == round.Id 
                                                                        && m.Participant.Id == participant.Id );
 
@@ -164,7 +163,7 @@ namespace General.WdsfApi
           {
               Marking marking =
                   _context.Markings.SingleOrDefault(
-                      m => m.Judge.Id == judge.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id);
+                      m => m.Judge.Id == judge.Official.Id && m.Dance.Id == danceRound.Dance.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id);
               int officialExtId = int.Parse(judge.ExternalId);
               // The four marks map in the order A to PB, B to MM, C to PS, D to CP.
               var score = new OnScaleScore { OfficialId = officialExtId , PB = (decimal)marking.MarkA, MM = (decimal)marking.MarkB, PS = (decimal)marking.MarkC, CP = (decimal)marking.MarkD};
@@ -178,7 +177,7 @@ namespace General.WdsfApi
           {
               Marking marking =
                   _context.Markings.SingleOrDefault(
-                      m => m.Judge.Id == judge.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id);
+                      m => m.Judge.Id == judge.Official.Id && m.Dance.Id == danceRound.Dance.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id);
               int officialExtId = int.Parse(judge.ExternalId);
               // A missing marking or a mark of zero or less is sent as "not set".
               var score = new MarkScore {OfficialId = officialExtId, IsSet = marking != null && marking.Mark > 0};

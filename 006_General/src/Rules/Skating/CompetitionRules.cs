@@ -730,7 +730,7 @@ namespace General.Rules.Skating
                     result.Rank = rank;
                     result.SkatingLog.Add("Rule 10b -> Assigned rank " + rank);
                 }
-                else if (candidates.Count == 2)
+                else
                 {
                     var tiedSkating = new TiedSkating
                     {
