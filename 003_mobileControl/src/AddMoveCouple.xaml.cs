@@ -43,7 +43,7 @@ namespace mobileControl
 			int heatCount = 0;
 			if (competition.HeatStrings.Count > 0)
 			{
-				string[] heats = Helper.Helper.TPSSplitter(competition.HeatStrings[0]);
+				string[] heats = TPSModel.Model.TPSSplitter(competition.HeatStrings[0]);
 				heatCount = heats.Count() - 1;
 			}
 

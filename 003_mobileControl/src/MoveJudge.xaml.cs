@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using mobileControl.Model;
 using mobileControl.Helper;
-using General.Interfaces.Common;
 
 namespace mobileControl
 {
@@ -38,7 +37,7 @@ namespace mobileControl
             // built below is not shown anywhere.
             if (competition.HeatStrings.Count > 0)
             {
-                string[] heatdata = Helper.Helper.TPSSplitter(competition.HeatStrings[0]);
+                string[] heatdata = TPSModel.Model.TPSSplitter(competition.HeatStrings[0]);
                 numberOfHeats = heatdata.Count() - 1;
             }
 

@@ -171,7 +171,7 @@ namespace mobileControl.Model
         public Competition(string id,string line)
         {
             SelectedDevices = new ObservableCollection<Device>();
-            string[] parts = mobileControl.Helper.Helper.TPSSplitter(line);
+            string[] parts = TPSModel.Model.TPSSplitter(line);
             this.Type = int.Parse(parts[0]);
             this.AgeGroup = parts[2];
             this.Title = parts[5];

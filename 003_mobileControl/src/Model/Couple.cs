@@ -95,7 +95,7 @@ namespace mobileControl.Model
         /// </summary>
         public Couple(string line, List<Dance> dances)
         {
-            string[] parts = mobileControl.Helper.Helper.TPSSplitter(line);
+            string[] parts = TPSModel.Model.TPSSplitter(line);
             this.Number = int.Parse(parts[0]);
             this.NiceName = String.Format("{0} {1} / {2} {3} ({4})", parts[1], parts[2], parts[3], parts[4],parts[5]).Trim();
             

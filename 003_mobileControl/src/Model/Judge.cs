@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
-using General.Interfaces.Common;
 using mobileControl.Helper;
 
 
@@ -255,7 +254,7 @@ namespace mobileControl.Model
         {
             // Field order of a judge line: sign, first name, last name, country, chapter, device
             // id, language, signature block, pin.
-            string[] data = Helper.Helper.TPSSplitter(line);
+            string[] data = TPSModel.Model.TPSSplitter(line);
             Sign = data[0];
             FirstName = data[1];
             LastName = data[2];
@@ -273,7 +272,7 @@ namespace mobileControl.Model
 
             // Signature stays empty rather than null when the line has no signature block.
             if (data.Length < 8) return;
-            string[] signature = Helper.Helper.TPSSplitter(data[7]);
+            string[] signature = TPSModel.Model.TPSSplitter(data[7]);
             // The signature block starts with competition id, sign and line count; fewer than
             // three fields means no strokes.
             if (signature.Count() < 3) return;

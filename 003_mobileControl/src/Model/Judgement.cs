@@ -1,4 +1,3 @@
-using General.Interfaces.Common;
 
 namespace mobileControl.Model
 {
