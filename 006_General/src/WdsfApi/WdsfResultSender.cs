@@ -46,13 +46,13 @@ namespace General.WdsfApi
                 return _log.ToString();
            }
 
-            // Fetched again after registration, so couples registered in this call are found.
-            IList<ParticipantCouple> WdsfParticipants = _apiClient.GetCoupleParticipants(_wdsfId);
             // Officials are registered before results are built because each score carries the
             // official's external id.
             CheckOfficialsRegistered(round);
-            CheckParticipantsRegistered(round,WdsfParticipants);
-            UpdateResults(round,_apiClient.GetCoupleParticipants(_wdsfId));
+            CheckParticipantsRegistered(round);
+            // Fetched after registration, so couples registered in this call are found.
+            IList<ParticipantCouple> WdsfParticipants = _apiClient.GetCoupleParticipants(_wdsfId);
+            UpdateResults(round,WdsfParticipants);
           return _log.ToString();
       }
 
@@ -205,7 +205,7 @@ namespace General.WdsfApi
           return round.Number.ToString();
       }
 
-      private void CheckParticipantsRegistered(Round round, IList<ParticipantCouple> WdsfParticipants)
+      private void CheckParticipantsRegistered(Round round)
       {
 
           int i = 0;
