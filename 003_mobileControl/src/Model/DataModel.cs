@@ -25,14 +25,9 @@ namespace mobileControl.Model
             Log = new ObservableCollection<string>();
         }
 
-        public static string FileName(string competitionId, string suffix)
-        {
-            return mobileControlSettings.Default.DataPath + "\\" + competitionId + suffix;
-        }
-
         public static string[] ReadLines(string competitionId, string suffix)
         {
-            string file = FileName(competitionId, suffix);
+            string file = mobileControlSettings.Default.DataPath + "\\" + competitionId + suffix;
             return File.Exists(file) ? File.ReadAllLines(file) : new string[0];
         }
 
