@@ -45,6 +45,18 @@ namespace Tests
         }
 
         [Fact]
+        public void MoveAndEqualReplaceOnTheSourceAreReportedAsReplace()
+        {
+            var events = new System.Collections.Generic.List<NotifyCollectionChangedEventArgs>();
+            even.CollectionChanged += (s, e) => events.Add(e);
+            source.Move(3, 0);
+            source[2] = 2;
+            Assert.Equal(new[] { 4, 2, 6 }, even.ToArray());
+            Assert.All(events, e => Assert.Equal(NotifyCollectionChangedAction.Replace, e.Action));
+            Assert.Equal(new[] { 4, 2 }, events.Select(e => (int)e.NewItems[0]));
+        }
+
+        [Fact]
         public void AddAndInsertRefuseHiddenItemsAndInsertAfterVisibleOnes()
         {
             Assert.Throws<InvalidOperationException>(() => even.Add(7));

@@ -44,23 +44,22 @@ namespace Tests
             var model = new Model(folder, work, folder, 1252);
             Assert.False(File.Exists(Path.Combine(work, "old.txt")));
             Assert.True(File.Exists(Path.Combine(work, "0001Sl.dat")));
-            model.Competitions[0].Couples[2].State = CoupleState.Dancing;
-            model.Competitions[0].SaveStartList();
-            Assert.Contains(";F;", File.ReadAllText(Path.Combine(folder, "0001Sl.dat")));
         }
 
         [Fact]
-        public void SaveStartListWritesTheChangedStates()
+        public void SaveStartListWritesTheChangedStatesAndReadsBack()
         {
             var model = new Model(folder, null, folder, 1252);
             var c = model.Competitions[0];
             c.Couples[0].State = CoupleState.Missing;
             c.Couples[2].State = CoupleState.Dancing;
             c.SaveStartList();
-            var lines = File.ReadAllLines(Path.Combine(folder, "0001Sl.dat"));
-            Assert.Equal("101;11;x;x;x;x;F;0;x;V;1;\"\";x;x;\"\";\"\";", lines[0]);
-            Assert.Equal("-", Model.TPSSplitter(lines[2])[6]);
             Assert.Single(Directory.GetFiles(folder, "Touch.TuStl.0001.*.dat"));
+
+            var reloaded = new Model(folder, null, folder, 1252).Competitions[0];
+            Assert.Equal(new[] { CoupleState.Missing, CoupleState.Excused, CoupleState.Dancing }, reloaded.Couples.Select(p => p.State).ToArray());
+            Assert.Equal("V;1", reloaded.Couples[0].RawData[9]);
+            Assert.Equal(new[] { "1", "3", "" }, reloaded.Couples.Select(p => p.LastRound));
         }
 
         [Fact]
@@ -100,10 +99,12 @@ namespace Tests
         }
 
         [Fact]
-        public void StartListTurnsTheLastRoundIntoTheNextRound()
+        public void LoadsWithoutTheOfficialsFile()
         {
-            var model = new Model(folder, null, folder, 1252);
-            Assert.Equal(new[] { "1", "3", "" }, model.Competitions[0].Couples.Select(c => c.LastRound));
+            File.Delete(Path.Combine(folder, "_VaFu.dat"));
+            var c = new Model(folder, null, folder, 1252).Competitions.Single();
+            Assert.Equal(new Offical[2], c.Judges.Select(j => j.Offical));
+            Assert.Equal(3, c.Couples[0].Results["1"].Count);
         }
 
         [Fact]

@@ -338,7 +338,7 @@ namespace General
                         // Separate Add, Replace and Remove events are raised in that order, each
                         // without positions.
                         if (add.Count > 0) collectionchanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, add));
-                        if (replace.Count > 0) collectionchanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, replace));
+                        if (replace.Count > 0) collectionchanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, replace, replace));
                         if (remove.Count > 0) collectionchanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, remove));
                         break;
                     case NotifyCollectionChangedAction.Reset:

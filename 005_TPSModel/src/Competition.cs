@@ -382,9 +382,9 @@ namespace TPSModel
                 {
                     if (i != 6)
                     {
-                        // Blank fields are written as an empty quoted string so the field count
-                        // per line stays the same.
-                        String entry = String.IsNullOrWhiteSpace(c.RawData[i]) ? "\"\";" : c.RawData[i] + ";";
+                        // Blank fields, and fields holding a ';', are written quoted so the field
+                        // count per line stays the same.
+                        String entry = String.IsNullOrWhiteSpace(c.RawData[i]) ? "\"\";" : c.RawData[i].Contains(";") ? "\"" + c.RawData[i] + "\";" : c.RawData[i] + ";";
                         sw.Write(entry);
                     }
                     else

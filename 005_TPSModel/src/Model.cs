@@ -185,15 +185,15 @@ namespace TPSModel
         }
 
         /// <summary>
-        /// Without the officials file, Officals stays null and loading simply continues.
+        /// Without the officials file, Officals stays empty and loading simply continues.
         /// </summary>
         private void LoadOfficials()
         {
             string path = _dataPath + @"\_VaFu.dat";
+            Officals = new List<Offical>();
             if (File.Exists(path) == false)
                 return;
             StreamReader list = new StreamReader(path, Encoding.GetEncoding(_codePage));
-            Officals = new List<Offical>();
             while (list.EndOfStream == false)
             {
                 var data = list.ReadLine();

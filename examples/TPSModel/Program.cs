@@ -16,7 +16,7 @@ class Program
             Console.WriteLine("{0}: {1} ({2}, {3}, {4}), state {5}", c.Id, c.Title, c.Type, c.AgeGroup, c.StartClass, c.State);
             Console.WriteLine("  judges: {0}", string.Join(", ", c.Judges.Select(j => j.Offical == null ? "?" : j.Offical.Name)));
             foreach (var r in c.Rounds)
-                Console.WriteLine("  {0}: {1}", r.Title, string.Join(", ", r.Qualified.Select(q => q.Number)));
+                Console.WriteLine("  {0}: {1}", r.Title, string.Join(", ", r.Qualified.Where(q => q != null).Select(q => q.Number)));
             foreach (var p in c.Couples)
                 Console.WriteLine("  #{0} {1} {2} marks: {3}", p.Number, p.Couple.NiceName, p.State,
                     p.Results == null ? 0 : p.Results.Values.Sum(l => l.Sum(m => m.Value)));
