@@ -54,9 +54,10 @@ namespace Tests
         [Fact]
         public void Rule7LowerSumWinsAndFullTieSharesThePlaces()
         {
-            // Couples 1 and 2 both have 3 marks at "2nd or better", with sums 4 and 5.
+            // Five judges: couples 1 and 2 both reach the majority of 3 at "2nd or better", with
+            // sums 5 and 4.
             Assert.Equal(new[] { 2m, 1m, 3m, 4m }, PlacesForDance(
-                new[] { 2, 2, 1, 4 }, new[] { 1, 1, 2, 3 }, new[] { 3, 4, 3, 1 }, new[] { 4, 3, 4, 2 }));
+                new[] { 2, 2, 1, 3, 4 }, new[] { 1, 1, 2, 4, 3 }, new[] { 3, 4, 3, 1, 2 }, new[] { 4, 3, 4, 2, 1 }));
             Assert.Equal(new[] { 1.5m, 1.5m }, PlacesForDance(new[] { 1, 2 }, new[] { 2, 1 }));
         }
 
@@ -66,14 +67,17 @@ namespace Tests
         }
 
         /// <summary>
-        /// A final (or round) with one judge; places[c][d] is couple c's mark in dance d. The mark
-        /// of the last couple in the last dance is left out when leaveOneOut is set.
+        /// A final (or round) with judgeCount judges; places[c][d * judgeCount + j] is couple c's
+        /// mark in dance d from judge j. The marks of the last couple in the last dance are left
+        /// out when leaveOneOut is set.
         /// </summary>
-        private static Round AddFinal(ScrutinusContext context, int[][] places, bool leaveOneOut = false, int roundTypeId = 4)
+        private static Round AddFinal(ScrutinusContext context, int[][] places, bool leaveOneOut = false, int roundTypeId = 4, int judgeCount = 1)
         {
-            var competition = DataModelTests.AddCompetition(context, roundTypeId, places.Length, places[0].Length);
+            var competition = DataModelTests.AddCompetition(context, roundTypeId, places.Length, places[0].Length / judgeCount);
+            for (int j = 1; j < judgeCount; j++)
+                competition.Officials.Add(new OfficialInCompetition { Competition = competition, Official = new Official { Firstname = "Judge", Lastname = "Jung", Sign = "B" + j }, Role = context.Roles.Single(r => r.Id == 1) });
             var round = competition.Rounds.Single();
-            var judge = competition.GetJudges().Single();
+            var judges = competition.GetJudges().OrderBy(j => j.Sign).ToList();
             var couples = competition.Participants.OrderBy(p => p.Number).ToList();
             for (int c = 0; c < places.Length; c++)
             {
@@ -81,19 +85,20 @@ namespace Tests
                 foreach (var dance in round.DancesInRound.OrderBy(d => d.SortOrder))
                 {
                     if (leaveOneOut && c == places.Length - 1 && dance.SortOrder == places[0].Length) continue;
-                    round.Markings.Add(new Marking { Participant = couples[c], Round = round, Dance = dance.Dance, Judge = judge, Mark = places[c][dance.SortOrder - 1], MarkA = 1, MarkB = 2, MarkC = 3, MarkD = 4, MarkingComponent = 2, Mark20 = 8.5 });
+                    for (int j = 0; j < judgeCount; j++)
+                        round.Markings.Add(new Marking { Participant = couples[c], Round = round, Dance = dance.Dance, Judge = judges[j], Mark = places[c][(dance.SortOrder - 1) * judgeCount + j], MarkA = 1, MarkB = 2, MarkC = 3, MarkD = 4, MarkingComponent = 2, Mark20 = 8.5 });
                 }
             }
             context.SaveChanges();
             return round;
         }
 
-        private static int[] SkatingFinal(int[][] places)
+        private static int[] SkatingFinal(int[][] places, int judgeCount = 1)
         {
             string file;
             using (var context = DataModelTests.NewDatabase(out file))
             {
-                var round = AddFinal(context, places);
+                var round = AddFinal(context, places, false, 4, judgeCount);
                 var model = new SkatingFinalViewModel(context, round.Competition.Id, round.Id);
                 foreach (var dance in model.Dances) CompetitionRules.CalculatePlacesForDance(dance, model.Adjudicators.Count);
                 CompetitionRules.SkatingFinalRound(model, model.Adjudicators.Count);
@@ -119,8 +124,26 @@ namespace Tests
             {
                 new[] { 2, 1, 1, 1 }, new[] { 1, 2, 4, 4 }, new[] { 3, 4, 2, 2 }, new[] { 4, 3, 3, 3 }
             }));
-            // Three couples tied through rule 10b go on to rule 11, which cannot part them either.
-            Assert.Equal(new[] { 1, 1, 1 }, SkatingFinal(new[] { new[] { 1, 2, 3 }, new[] { 2, 3, 1 }, new[] { 3, 1, 2 } }));
+            // Two dances, five judges: each couple wins one dance, so rules 10a and 10b tie them;
+            // rule 11 counts 7 first places against 3 over all ten marks.
+            Assert.Equal(new[] { 1, 2 }, SkatingFinal(new[]
+            {
+                new[] { 1, 1, 1, 1, 1, 2, 2, 2, 1, 1 }, new[] { 2, 2, 2, 2, 2, 1, 1, 1, 2, 2 }
+            }, 5));
+        }
+
+        [Fact]
+        public void FinalKeepsTheRule10PlacesWhenAnotherTieGoesToRule11()
+        {
+            // Start numbers 47, 42, 45, 41 with dances SW, TG, VW: sums 6, 6, 9, 9; 45 ahead of 41
+            // by rule 10a, 47 ahead of 42 by rule 11 (11 against 9 marks of 2nd or better).
+            Assert.Equal(new[] { 1, 2, 3, 4 }, SkatingFinal(new[]
+            {
+                new[] { 1, 1, 1, 2, 2, 3, 3, 2, 3, 1, 2, 2, 3, 1, 2 },
+                new[] { 2, 2, 3, 1, 1, 1, 1, 1, 2, 3, 3, 3, 2, 3, 4 },
+                new[] { 3, 3, 2, 3, 4, 2, 2, 3, 1, 2, 4, 4, 4, 4, 3 },
+                new[] { 4, 4, 4, 4, 3, 4, 4, 4, 4, 4, 1, 1, 1, 2, 1 }
+            }, 5));
         }
 
         [Fact]
@@ -150,7 +173,9 @@ namespace Tests
             var dtv = new Competition { CompetitionType = new CompetitionType { Federation = "DTV" } };
             PointCalculatorFactory.GetCalculator(dtv).CalculatePoints(plain);
             Assert.Equal(new int?[] { 2, 1, 0, null }, plain.Select(p => p.RankingPoints).ToArray());
-            Assert.IsType<NoPointsCalculator>(PointCalculatorFactory.GetCalculator(new Competition { CompetitionType = new CompetitionType { Federation = "WDSF" } }));
+            var wdsf = new[] { finalist(1, adult, d), finalist(2, adult, d) };
+            PointCalculatorFactory.GetCalculator(new Competition { CompetitionType = new CompetitionType { Federation = "WDSF" } }).CalculatePoints(wdsf);
+            Assert.Equal(new int?[] { 0, 0 }, wdsf.Select(p => p.RankingPoints).ToArray());
 
             // Combined age groups: the first age group counts only its own couples.
             var ages = new[] { finalist(1, senior, d), finalist(2, adult, d), finalist(3, senior, d), finalist(4, adult, d) };

@@ -201,7 +201,8 @@ namespace General.Rules.Skating
                 }
             }
 
-            foreach (var participant in rule11Results)
+            // Rule 10 places first, then rule 11's places over the couples it decided.
+            foreach (var participant in rule10Results.Concat(rule11Results))
             {
                 rule9Candidates.First(r => r.StartNumber == participant.StartNumber).Rank = participant.Rank;
             }
