@@ -140,12 +140,14 @@ namespace Tests
                 {
                     "C1;1;x;x;Anton;Albers;Anna;Arndt;GER;NRW;1_2;21",
                     "C1;1;x;x;Otto;Orth;Olga;Orth;AUT;W;10_11;22",
-                    "C9;1;x;x;Paul;Pohl;Pia;Pohl;AUT;W;12_13;23"
+                    "C9;1;x;x;Paul;Pohl;Pia;Pohl;AUT;W;12_13;23",
+                    "",
+                    "C1;1;x;x;Rolf;Roth"
                 });
                 string error = null;
                 var import = new ImportWDSF(context).Import(rows, ref error);
-                Assert.Equal(new[] { 3, 1, 1 }, new[] { import.TotalItems, import.NewItems, import.ExistingItems });
-                Assert.Contains("unknown competition C9", error);
+                Assert.Equal(new[] { 4, 1, 1 }, new[] { import.TotalItems, import.NewItems, import.ExistingItems });
+                Assert.Equal("Line 3: unknown competition C9\r\nLine 5: fewer than 12 fields\r\n", error);
                 Assert.True(new ImportWDSF(context).Commit(import, ref error));
             }
             using (var context = new ScrutinusContext(file, InitialContent))
@@ -204,15 +206,18 @@ namespace Tests
         [Fact]
         public void OfficialDbIsKeptInTheRegistry()
         {
-            string file;
+            // A MIN new to each run, removed again at the end, so a rerun cannot find an old entry.
+            string file, min = Guid.NewGuid().ToString();
             using (var context = NewDatabase(out file))
             {
-                context.OfficialDb.Add(new SerialiazableOfficial { FirstName = "Rita", LastName = "Richter", Min = "777" });
+                context.OfficialDb.Add(new SerialiazableOfficial { FirstName = "Rita", LastName = "Richter", Min = min });
                 context.SaveOfficialDb();
             }
             using (var context = new ScrutinusContext(file, InitialContent))
             {
-                Assert.Contains(context.OfficialDb, o => o.LastName == "Richter" && o.Min == "777");
+                var saved = context.OfficialDb.Single(o => o.Min == min);
+                context.OfficialDb.Remove(saved);
+                context.SaveOfficialDb();
             }
         }
 

@@ -38,16 +38,17 @@ namespace DataModel.Import
             var lineNumber = 0;
             while ( !sr.EndOfStream )
             {
-                var row = sr.ReadLine().Split( ';' );
+                var line = sr.ReadLine();
                 lineNumber++;
-                if ( row.Length < 12 )
+                if ( line.Trim().Length == 0 )
                     continue;
+                var row = line.Split( ';' );
                 result.TotalItems++;
                 var competition = competitions.FirstOrDefault( c => c.ExternalId == row[0] );
                 int number;
-                if ( competition == null || !int.TryParse( row[11], out number ) )
+                if ( row.Length < 12 || competition == null || !int.TryParse( row[11], out number ) )
                 {
-                    errorMessage += string.Format( "Line {0}: {1}\r\n", lineNumber, competition == null ? "unknown competition " + row[0] : "no start number" );
+                    errorMessage += string.Format( "Line {0}: {1}\r\n", lineNumber, row.Length < 12 ? "fewer than 12 fields" : competition == null ? "unknown competition " + row[0] : "no start number" );
                     continue;
                 }
                 var couple = couples.FirstOrDefault( c => c.FirstMan == row[4] && c.LastMan == row[5] && c.FirstWoman == row[6] && c.LastWoman == row[7] );
