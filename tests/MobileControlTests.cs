@@ -172,10 +172,13 @@ namespace Tests
             var reread = new Judge("1", judge.GetCSVData("1"));
             Assert.Equal(new object[] { "A", "eJS130", "1234", 4.0 }, new object[] { reread.Sign, reread.DeviceId, reread.Pin, reread.Signature.Single().Y2 });
 
-            File.WriteAllLines(Path.Combine(folder, "1_Devices.dat"), new[] { "eJS131", "eJS999" });
-            context.GetDevice("eJS131");
-            Qualification.ReadSelectdDevices(context);
-            Assert.Equal("eJS131", Qualification.SelectedDevices.Single().Id);
+            // The saved selection comes back through the main window's start steps.
+            File.WriteAllLines(Path.Combine(folder, "1_Devices.dat"), new[] { "eJS131" });
+            var restarted = new MobileModel();
+            restarted.LoadCompetitions();
+            foreach (var competition in restarted.Competitions)
+                competition.ReadSelectdDevices(restarted);
+            Assert.Equal("eJS131", restarted.Competitions[0].SelectedDevices.Single().Id);
         }
 
         [Fact]

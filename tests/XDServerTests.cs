@@ -106,6 +106,10 @@ namespace Tests
             Assert.Equal(new object[] { "eJS202", "1;\"2;3\"", 7, 4, "ctl", time }, new object[] { tps.Sender, tps.MsgData, tps.TargetId, tps.ResponseId, tps.Receiver, tps.TimeStamp.ToLocalTime() });
             Assert.Equal(IPAddress.Loopback, UserManager.GetAddress("eJS202"));
 
+            // Without a sender, the device is found by its address.
+            Frame(new TPSMessage { FDoCmd = "NOSENDER", FMsgData = "", FReceiver = "", FReceiverIP = "", FTimeStamp = time });
+            Assert.Equal(UserManager.GetUser(IPAddress.Loopback), server.Expect(m => m.DoCmd == "NOSENDER").Sender);
+
             Frame(new StringMessage { Message = "battery low" });
             Assert.Equal(3, server.Expect(m => m.MsgData == "battery low").TargetId);
 

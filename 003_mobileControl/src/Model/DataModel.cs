@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Text;
 
 namespace mobileControl.Model
 {
@@ -28,11 +29,16 @@ namespace mobileControl.Model
         public static string[] ReadLines(string competitionId, string suffix)
         {
             string file = mobileControlSettings.Default.DataPath + "\\" + competitionId + suffix;
-            return File.Exists(file) ? File.ReadAllLines(file) : new string[0];
+            return File.Exists(file) ? File.ReadAllLines(file, Encoding.Default) : new string[0];
         }
 
         public void LoadCompetitions()
         {
+            if (!Directory.Exists(mobileControlSettings.Default.DataPath))
+            {
+                Log.Add(string.Format("Data folder {0} not found", mobileControlSettings.Default.DataPath));
+                return;
+            }
             foreach (var file in Directory.GetFiles(mobileControlSettings.Default.DataPath, "*_Wb.dat").OrderBy(f => f))
             {
                 string id = Path.GetFileName(file);
@@ -49,7 +55,8 @@ namespace mobileControl.Model
         }
 
         /// <summary>
-        /// A broken couple, heat or judge line is reported in Log and left out.
+        /// A broken couple or judge line is reported in Log and left out; heat lines are taken as
+        /// they are.
         /// </summary>
         public Competition LoadCompetition(string id)
         {
@@ -68,6 +75,9 @@ namespace mobileControl.Model
                 competition.HeatStrings.Add(line);
             foreach (var line in ReadLines(id, "_Wr.dat"))
                 Read(id, line, () => competition.Judges.Add(new Judge(id, line)));
+            // The devices of a saved selection are made known, so that ReadSelectdDevices finds them.
+            foreach (var line in ReadLines(id, "_Devices.dat"))
+                GetDevice(line);
             return competition;
         }
 

@@ -13,10 +13,13 @@ namespace com.obvevo.Common
         private static readonly Dictionary<string, IPAddress> Users = new Dictionary<string, IPAddress>();
 
         /// <summary>
-        /// A device that was not logged on before is reported to the controller.
+        /// A device that was not logged on before is reported to the controller; a null name
+        /// does nothing.
         /// </summary>
         public static void Logon(string user, IPAddress address)
         {
+            if (user == null)
+                return;
             bool isNew;
             lock (Users)
             {
