@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
 using DataModel.Import;
 using DataModel.ModelHelper;
@@ -103,25 +104,31 @@ namespace Tests
                 var rows = Import(context, ".tps",
                     "C1;1;x;x;Anton;Albers;Anna;Arndt;GER;NRW;1_2;21",
                     "C9;0;x;x;New;Man;New;Woman;GER;NRW;;x",
-                    "short;line");
-                Assert.Equal(new[] { 0, 1 + 2 + 4 + 16 }, rows.Select(r => r.State).ToArray());
+                    "C1;0;x;x;Hans-Peter;Meier;Anna;Schmidt;GER;NRW;3_4;22",
+                    "short;line",
+                    "C1;0;x;x;Eva;Ernst;Egon;Ernst;GER;NRW");
+                Assert.Equal(new[] { 0, 1 + 2 + 4 + 16, 2 }, rows.Select(r => r.State).ToArray());
                 Assert.True(rows[0].RegisterCouple);
                 Assert.Equal(21, rows[0].Number);
                 Assert.Equal("Man", rows[1].Couple.LastMan);
+                Assert.Equal(new[] { "Hans-Peter", "Meier", "Anna", "Schmidt" }, new[] { rows[2].Couple.FirstMan, rows[2].Couple.LastMan, rows[2].Couple.FirstWoman, rows[2].Couple.LastWoman });
 
-                rows = Import(context, ".csv", "C1;x;x;x;Max Muster / Erika Muster;x;x;x;GER;NRW;1;2;31");
-                Assert.Equal(2, rows.Single().State);
-                Assert.Equal(new[] { "Max", "Muster", "Erika", "1", "2" }, new[] { rows[0].Couple.FirstMan, rows[0].Couple.LastMan, rows[0].Couple.FirstWoman, rows[0].Couple.MINMan, rows[0].Couple.MINWoman });
+                rows = Import(context, ".csv", "C1;x;x;x;Max Muster / Erika Muster;;;;GER;NRW;1 and 2;;31", "C1;x;x;x;Hans-Peter;Meier;Anna;Schmidt;GER;NRW;3;4;32");
+                Assert.Equal(new[] { 2, 2 }, rows.Select(r => r.State).ToArray());
+                Assert.Equal(new[] { "Max", "Muster", "Erika", "GER", "NRW", "1", "2" }, new[] { rows[0].Couple.FirstMan, rows[0].Couple.LastMan, rows[0].Couple.FirstWoman, rows[0].Couple.Country, rows[0].Couple.Region, rows[0].Couple.MINMan, rows[0].Couple.MINWoman });
+                Assert.Equal(new[] { "Hans-Peter", "Meier", "Schmidt" }, new[] { rows[1].Couple.FirstMan, rows[1].Couple.LastMan, rows[1].Couple.LastWoman });
 
-                rows = Import(context, ".dtv", "C1;x;\"1\";x;x;x;Anton;Albers;Anna;Arndt;GER;NRW;41", "C1;x;1;x;x;x;a;b;c;d;GER;NRW");
+                rows = Import(context, ".dtv", "C1;x;\"1\";x;x;x;Anton;Albers;Anna;Arndt;GER;NRW;41", "C1;x;\";x;x;x;a;b;c;d;GER;NRW;42", "C1;x;1;x;x;x;a;b;c;d;GER;NRW");
                 Assert.Equal(new[] { 0, 32 }, rows.Select(r => r.State).ToArray());
                 Assert.True(rows[0].RegisterCouple);
 
-                rows = Import(context, ".top", "51;Anton;Albers;Anna;Arndt;GER");
-                Assert.Equal(51, rows.Single().Number);
+                rows = Import(context, ".top", "51;Anton;Albers;Anna;Arndt;GER", "52;Jürgen;Jäger;Zoë;Jäger!", "53;\";x;x;x");
+                Assert.Equal(new[] { 1, 1 + 2, 32 }, rows.Select(r => r.State).ToArray());
+                Assert.Equal(51, rows[0].Number);
                 Assert.Equal("C1", rows[0].Competition.ExternalId);
+                Assert.Equal(new[] { "Jürgen", "Jäger", "Zoë", "Jäger!" }, new[] { rows[1].Couple.FirstMan, rows[1].Couple.LastMan, rows[1].Couple.FirstWoman, rows[1].Couple.LastWoman });
 
-                rows = Import(context, ".dallas", "61,Eve,Ernst,100,Ida,Iser,101,AUT,W1");
+                rows = Import(context, ".dallas", "Number,First,Last,MIN,First,Last,MIN,Country,Id", "61,Eve,Ernst,100,Ida,Iser,101,AUT,W1");
                 Assert.Equal(new object[] { 61, "W1", 2 }, new object[] { rows[0].Number, rows[0].Couple.ExternalId, rows[0].State });
 
                 Assert.Null(FileImporterFactory.GetFileImporter("entries.xls", new NoProgress()));
@@ -195,11 +202,20 @@ namespace Tests
                 context.SetParameter("printer", new Setting { Text = "Judges" });
                 context.SetParameter("printer", new Setting { Text = "Office" });
                 Assert.Equal(42, context.GetParameter("missing", 42));
+                // A listener of a view, which cannot be serialized, is not stored with the official.
+                var official = new Official { Firstname = "Rita" };
+                official.PropertyChanged += (sender, e) => Assert.NotNull(this);
+                context.SetParameter("official", official);
             }
             using (var context = new ScrutinusContext(file, InitialContent))
             {
                 Assert.Equal("Office", context.GetParameter<Setting>("printer").Text);
-                Assert.Single(context.Parameters);
+                Assert.Equal(2, context.Parameters.Count());
+                var official = context.GetParameter<Official>("official");
+                official.AddModelError("Sign", "missing");
+                Assert.Equal(new[] { "Rita", "missing" }, new[] { official.Firstname, official.GetErrors("Sign").Cast<string>().Single() });
+                // Only the type asked for, and what its fields hold, is read back.
+                Assert.Throws<SerializationException>(() => context.GetParameter<Official>("printer"));
             }
         }
 
@@ -236,7 +252,9 @@ namespace Tests
                 try
                 {
                     Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-                    Assert.Equal(new[] { "1. Round", "3. Round" }, new[] { first.Name, second.Name });
+                    competition.Rounds.Add(new Round { Number = 5, Competition = competition });
+                    Assert.Equal(new[] { "1. Round", "3. Round", "1" }, new[] { first.Name, second.Name, first.WdsfName });
+                    competition.Rounds.Remove(competition.Rounds.Last());
                     foreach (var r in new[] { redance, second, final }) competition.Rounds.Add(r);
                     Assert.Equal(new[] { "1. Round", "Redance", "2. Round", "Final" }, new[] { first.Name, redance.Name, second.Name, final.Name });
                     Assert.Equal(new[] { "1", "R", "2", "F" }, new[] { first.WdsfName, redance.WdsfName, second.WdsfName, final.WdsfName });

@@ -47,9 +47,13 @@ namespace DataModel.Import
                         data = line.Split( ',' );
                     if ( data.Length < 2 )
                         data = line.Split( '\t' );
-                    // Lines with fewer than 12 fields are skipped and produce no row at all.
-                    if ( data.Length < 12 )
+                    // Field 12 holds the start number; shorter lines are skipped and produce no row.
+                    if ( data.Length < 13 )
                         continue;
+
+                    // The row is added before parsing, so a later exception still leaves it in the
+                    // result with State 32.
+                    retValue.Add( status );
 
                     for ( var i = 0; i < data.Length; ++i )
                     {
@@ -58,10 +62,6 @@ namespace DataModel.Import
                         if ( data[i].StartsWith( "\"" ) ) // workaround for files with quoted elements
                             data[i] = data[i].Substring( 1, data[i].Length - 2 );
                     }
-
-                    // The row is added before parsing, so a later exception still leaves it in the
-                    // result with State 32.
-                    retValue.Add( status );
 
                     status.RegisterCouple = data[2] == "1";
                     // Competitions are matched by ExternalId in the first field only; no match
@@ -91,8 +91,6 @@ namespace DataModel.Import
                         };
                     }
                     var number = 0;
-                    // The twelfth index means a line with exactly 12 fields throws here and is
-                    // marked 32.
                     if ( int.TryParse( data[12], out number ) )
                         status.Number = number;
                     else

@@ -56,9 +56,9 @@ namespace DataModel.Import
                     {
                         status.State = 1;
                     }
-                    // A combined "man / woman" name in field 4 overwrites fields 4 to 7 with first
-                    // and last words of each half.
-                    if ( data[4].Contains( "/" ) || data[4].Contains( "-" ) )
+                    // A combined "man / woman" name in field 4, with field 5 empty, overwrites fields
+                    // 4 to 7 with first and last words of each half.
+                    if ( data[5] == "" && ( data[4].Contains( "/" ) || data[4].Contains( "-" ) ) )
                     {
                         // Slash wins over hyphen when both occur, so hyphenated surnames survive
                         // with a slash separator.
@@ -76,14 +76,14 @@ namespace DataModel.Import
                         data[7] = backNames[backNames.Count() - 1];
                     }
 
-                    if ( data[8].Contains( " and " ) || data[8].Contains( " - " ) )
+                    if ( data[10].Contains( " and " ) || data[10].Contains( " - " ) )
                     {
                         // Splitting on spaces assumes three tokens, as in "A and B": the first and
-                        // third become fields 8 and 9.
-                        var parts = data[8].Split( ' ' );
+                        // third become fields 10 and 11.
+                        var parts = data[10].Split( ' ' );
 
-                        data[8] = parts[0].Trim();
-                        data[9] = parts[2].Trim();
+                        data[10] = parts[0].Trim();
+                        data[11] = parts[2].Trim();
 
                     }
                     else

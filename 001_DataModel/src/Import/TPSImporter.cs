@@ -45,9 +45,8 @@ namespace DataModel.Import
                         data = line.Split( ',' );
                     if ( data.Length < 2 )
                         data = line.Split( '\t' );
-                    // Ten fields pass this check, but fields 10 and 11 are read later, so shorter
-                    // lines end as State 32.
-                    if ( data.Length < 10 )
+                    // Fields 10 and 11 are read later, so at least 12 fields are required.
+                    if ( data.Length < 12 )
                         continue;
 
                     retValue.Add( status );
@@ -59,7 +58,8 @@ namespace DataModel.Import
                     }
 
                     status.RegisterCouple = data[1] == "1";
-                    if ( data[4].Contains( "/" ) || data[4].Contains( "-" ) )
+                    // A combined "man / woman" name in field 4, with field 5 empty, fills fields 4 to 7.
+                    if ( data[5] == "" && ( data[4].Contains( "/" ) || data[4].Contains( "-" ) ) )
                     {
                         var separator = data[4].Contains( '/' ) ? '/' : '-';
                         var parts = data[4].Split( separator );

@@ -11,16 +11,16 @@ using System.Diagnostics;
 namespace DataModel.Import
 {
     /// <summary>
-    /// Reads with ASCII encoding; the start number comes from the first field.
+    /// Reads with the system default encoding; the start number comes from the first field.
     /// </summary>
     class TopTurnierImporter : IFileImporter
     {
 
         public IEnumerable<ImportViewModel> ImportFile(ScrutinusContext context, string filename, Competition defaultCompetition)
         {
-            var reader = new StreamReader(filename, Encoding.ASCII);
             var competition = context.Competitions.ToList();
             var couples = context.Couples.ToList();
+            var reader = new StreamReader(filename, Encoding.Default);
             var retValue = new List<ImportViewModel>();
 
             while ( !reader.EndOfStream )
@@ -35,21 +35,19 @@ namespace DataModel.Import
                         data = line.Split( ',' );
                     if ( data.Length < 2 )
                         data = line.Split( '\t' );
-                    // Five fields are required, yet Country reads field 5, so a new couple from a
-                    // five-field line throws and gets State 32.
+                    // Five fields are required; the country in field 5 may be missing.
                     if ( data.Length < 5 )
                         continue;
+
+                    retValue.Add( status );
 
                     for ( var i = 0; i < data.Length; ++i )
                     {
                         if ( data[i].StartsWith( "\"" ) ) // workaround for files with quoted elements
                             data[i] = data[i].Substring( 1, data[i].Length - 2 );
-                        // Null characters are removed, together with any exclamation marks already
-                        // present.
-                        data[i] = data[i].Replace( '\0', '!' ).Replace("!","" );
+                        // Null characters are removed.
+                        data[i] = data[i].Replace( "\0", "" );
                     }
-
-                    retValue.Add( status );
 
                     // Competition lookup by the first field can set State 1, although the
                     // competition is then replaced by the default.
@@ -74,7 +72,7 @@ namespace DataModel.Import
                             LastMan = data[2],
                             FirstWoman = data[3],
                             LastWoman = data[4],
-                            Country = data[5],
+                            Country = data.Length > 5 ? data[5] : "",
                          };
                     }
                     var number = 0;

@@ -37,9 +37,10 @@ namespace DataModel.Import
                         LastWoman = data[5]
                     };
 
-                    // int.Parse throws on a non-numeric first field, and nothing here catches it,
-                    // so one bad line aborts the whole import.
-                    var number = int.Parse( data[0] );
+                    // A line whose first field is no start number, such as a header, is skipped.
+                    int number;
+                    if ( !int.TryParse( data[0], out number ) )
+                        continue;
                     retValue.Add( new ImportViewModel
                     {
                         Couple = couple,

@@ -888,11 +888,11 @@ namespace DataModel.Models
 						else
 						{
 							// other round
-							bool isRedannceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType.Id == (int)RoundTypes.Redance);
+							bool isRedannceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
 							// In English, the numbering counts one lower when a redance or F2
 							// round exists. For example, round 4 is "3. Round" with one and "4.
 							// Round" without. Number 2 is named from those two flags alone.
-							bool isF2RoundAvailable = this.Competition.Rounds.Any(r => r.RoundType.Id == (int)RoundTypes.F2);
+							bool isF2RoundAvailable = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.F2);
 
 							if (this.Number == 2)
 							{
@@ -964,7 +964,7 @@ namespace DataModel.Models
 				else
 				{
 					// Redance any?
-					bool isRedannceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType.Id == (int)RoundTypes.Redance);
+					bool isRedannceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
 
 					if (this.Number > 1 && isRedannceRoundAvailable)
 					{

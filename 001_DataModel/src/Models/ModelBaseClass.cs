@@ -13,11 +13,12 @@ namespace DataModel.Models
     [Serializable()]
     public class ModelBaseClass : INotifyPropertyChanged
     {
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// The error store is not serialized, so a deserialized instance holds null here.
-        /// HasErrors, Validate and GetErrors check for that.
+        /// HasErrors, Validate, GetErrors and AddModelError check for that.
         /// </summary>
         [NonSerialized()] protected Dictionary<string, IEnumerable<string>> controlErrorMessage = new Dictionary<string, IEnumerable<string>>();
 
@@ -51,6 +52,8 @@ namespace DataModel.Models
         public void AddModelError(string propertyName, string errorMessage)
         {
             // Replaces any earlier messages for the property with this single message.
+            if (controlErrorMessage == null)
+                controlErrorMessage = new Dictionary<string, IEnumerable<string>>();
             if (controlErrorMessage.ContainsKey(propertyName)) controlErrorMessage.Remove(propertyName);
             controlErrorMessage.Add(propertyName, new[] {errorMessage});
             RaisePropertyChanged(() => HasErrors);

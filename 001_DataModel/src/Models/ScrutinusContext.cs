@@ -7,6 +7,8 @@ namespace DataModel.Models
     using System.Diagnostics;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
     using DataModel.Migrations;
     using Microsoft.Win32;
@@ -105,6 +107,7 @@ namespace DataModel.Models
             formatter.Serialize(memstream, officialsDb);
 
             key.SetValue("Officials", memstream.GetBuffer(), RegistryValueKind.Binary);
+            key.Close();
         }
 
         private void LoadOfficialDb()
@@ -117,6 +120,7 @@ namespace DataModel.Models
             else
             {
                 var data = (byte[])key.GetValue("Officials");
+                key.Close();
                 if (data == null)
                 {
                     officialsDb = new List<SerialiazableOfficial>();
@@ -141,7 +145,7 @@ namespace DataModel.Models
             catch (Exception ex)
             {
                 Debug.WriteLine("Excption serializing object: " + ex.Message);
-                return;
+                throw;
             }
 
             var b = memstream.GetBuffer();
@@ -168,9 +172,40 @@ namespace DataModel.Models
             }
 
             var memstream = new MemoryStream(parameter.SerializedValue);
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new ParameterBinder(typeof(T)) };
             T value = (T)formatter.Deserialize(memstream);
             return value;    
+        }
+
+        /// <summary>
+        /// Lets the formatter build only the requested type and the types its serialized fields
+        /// declare, so a database file from elsewhere cannot make it create any other type.
+        /// </summary>
+        private class ParameterBinder : SerializationBinder
+        {
+            private readonly HashSet<Type> allowed = new HashSet<Type>();
+
+            public ParameterBinder(Type type)
+            {
+                Allow(type);
+            }
+
+            private void Allow(Type type)
+            {
+                if (type == null || !allowed.Add(type)) return;
+                Allow(type.GetElementType());
+                foreach (var argument in type.GetGenericArguments()) Allow(argument);
+                for (var t = type; t != null; t = t.BaseType)
+                    foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!field.IsNotSerialized) Allow(field.FieldType);
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = allowed.FirstOrDefault(t => t.FullName == typeName);
+                if (type == null) throw new SerializationException("Type not allowed in a parameter: " + typeName);
+                return type;
+            }
         }
 
         public void DeleteQualified(Qualified qualified)
