@@ -248,6 +248,10 @@ namespace Tests
             Assert.Equal(content, answer.Skip(3).Take(content.Length).ToArray());
             Assert.Equal(MD5.Create().ComputeHash(content), answer.Skip(3 + content.Length).ToArray());
             Assert.Empty(RequestFile("../outside.txt"));
+            // A missing file ends only that request; a file being read elsewhere is still sent.
+            Assert.Empty(RequestFile("missing.txt"));
+            using (File.OpenRead(Path.Combine(XDServer.Default.AutoUpdatePath, "update.txt")))
+                Assert.Equal(answer, RequestFile("update.txt"));
         }
     }
 }

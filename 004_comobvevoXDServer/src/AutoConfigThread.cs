@@ -155,6 +155,7 @@ namespace com.obvevo.XD_Server
             var byts  = enc.GetBytes(device);
             remoteIPEndPoint.Port = 9095;
             client.Send(byts, byts.Length, remoteIPEndPoint);
+            client.Close();
             ServerCore.WriteLine("send configuration to: " + remoteIPEndPoint + ": " + device);
         }
     }

@@ -51,7 +51,8 @@ namespace com.obvevo.XD_Server
         static void SendFile(Socket socket, string filename)
         {            
             int pos = filename.IndexOf('\0');
-            filename = filename.Substring(0, pos);
+            if (pos >= 0)
+                filename = filename.Substring(0, pos);
             var baseDirectory = Path.GetFullPath(XDServer.Default.AutoUpdatePath + "\\");
             var fullfilename = Path.GetFullPath(string.Format("{0}\\{1}", XDServer.Default.AutoUpdatePath, filename));
             if (!fullfilename.StartsWith(baseDirectory, StringComparison.OrdinalIgnoreCase))
@@ -61,7 +62,7 @@ namespace com.obvevo.XD_Server
             }
             byte[] data = new byte[2 * 1024];            
             byte[] hashBytes = new byte[2 * 1024];
-            FileStream fis = new FileStream(fullfilename, FileMode.Open);
+            FileStream fis = new FileStream(fullfilename, FileMode.Open, FileAccess.Read, FileShare.Read);
             BinaryReader brd = new BinaryReader(fis);
             int num = 1;
 
@@ -89,6 +90,7 @@ namespace com.obvevo.XD_Server
 
             socket.Send(md.Hash, 0, md.HashSize / 8, SocketFlags.None);
             brd.Close();
+            socket.Close();
         }
     }
 }

@@ -27,7 +27,15 @@ namespace com.obvevo.XD_Server
         private void ConnectionThread(Object socket)
         {
             Socket sck = (Socket)socket;
-            HandleIncommingConnection(sck);
+            try
+            {
+                HandleIncommingConnection(sck);
+            }
+            catch (Exception ex)
+            {
+                ServerCore.WriteLine(ex.Message);
+                sck.Close();
+            }
         }
 
         private void Run()

@@ -15,6 +15,7 @@ namespace com.obvevo.XD_Server
         private readonly int _port;
         private readonly TcpListener _tcpListener;
         private static readonly Encoding Encoding = System.Text.Encoding.UTF8;
+        private const int MaxMessageLength = 1 << 20;
         protected static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         public ListenerThreadEx(int port)
@@ -24,7 +25,7 @@ namespace com.obvevo.XD_Server
             var serverIp = NetworkInterface.GetAllNetworkInterfaces()
                 .SelectMany(ni => ni.GetIPProperties().UnicastAddresses)
                 .Where(ua => ua.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(ua.Address))
-                .Select(ua => ua.Address).First();
+                .Select(ua => ua.Address).FirstOrDefault();
 
             _tcpListener = new TcpListener(IPAddress.Any, port);
 
@@ -73,7 +74,20 @@ namespace com.obvevo.XD_Server
                 {
                     return false;
                 }
+                while (dataLaenge < 4)
+                {
+                    int read = networkStream.Read(headerBuffer, dataLaenge, 4 - dataLaenge);
+                    if (read <= 0)
+                    {
+                        return false;
+                    }
+                    dataLaenge += read;
+                }
                 var anzahl = BitConverter.ToInt32(headerBuffer, 0);
+                if (anzahl < 0 || anzahl > MaxMessageLength)
+                {
+                    return false;
+                }
                 byte[] buffer = new byte[anzahl];
                 if (anzahl == 1)
                 {
@@ -162,8 +176,9 @@ namespace com.obvevo.XD_Server
                 networkStream.Write(BitConverter.GetBytes(true), 0, 1);
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Error(ex);
                 return false;
             }
             finally
@@ -214,6 +229,7 @@ namespace com.obvevo.XD_Server
             if (address == null)
             {
                 ServerCore.WriteLine("Could not find address for device " + user + " please restart ejudge on this device");
+                tcpClient.Close();
                 return 10;
             }
 

@@ -103,7 +103,7 @@ namespace com.obvevo.XD_Server
             {
                 _outQueue = new MessageQueue(XDServer.Default.InQueue);
                 XmlMessageFormatter formatter = new XmlMessageFormatter(new[] { typeof(TMQeJSMsg) });
-                _queue.Formatter = formatter;
+                _outQueue.Formatter = formatter;
             }
             try
             {

@@ -140,8 +140,8 @@ namespace com.obvevo.XD_Server
 
         public static void WriteLine(string format, params object[] parameter)
         {
-            string message = string.Format(format, parameter);
-            Console.WriteLine(format, parameter);
+            string message = parameter.Length == 0 ? format : string.Format(format, parameter);
+            Console.WriteLine(message);
             if (Instance.NewLogMessageEvent != null)
             {
                 Instance.NewLogMessageEvent(Instance,message);
