@@ -125,6 +125,14 @@ namespace Tests
             var couple = Qualification.Couples[0];
             Assert.Equal(new[] { 2, 1 }, new[] { couple.SumMarking["all"]["A"], couple.SumMarking["all"]["B"] });
             Assert.Equal(3, couple.TotalSumMarks);
+            // A cross sent again, or a help mark over it, counts once; a 1 over a cross takes it back.
+            Process("eJS130", "MARK", "1;11;SW;X");
+            Process("eJS130", "MARK", "1;11;SW;L");
+            Process("eJS130", "MARK", "1;11;TG;1");
+            Assert.Equal(new[] { 1, 2 }, new[] { couple.SumMarking["all"]["A"], couple.TotalSumMarks });
+            couple.ClearMarking();
+            Process("eJS130", "MARK", "1;11;SW;X");
+            Assert.Equal(1, couple.TotalSumMarks);
             Assert.Equal(2, Qualification.Couples[1].GetResult(Qualification.Dances[0], Qualification.Judges[0]).Others);
 
             Process("eJS132", "FINAL", "2;21;CC;1.5;2.25;1");
@@ -171,6 +179,7 @@ namespace Tests
             judge.Signature.Add(new Coordinate { X1 = 1, Y1 = 2, X2 = 3, Y2 = 4 });
             var reread = new Judge("1", judge.GetCSVData("1"));
             Assert.Equal(new object[] { "A", "eJS130", "1234", 4.0 }, new object[] { reread.Sign, reread.DeviceId, reread.Pin, reread.Signature.Single().Y2 });
+            Assert.Equal("", new Judge("1", "B;Boris;Bauer;AUT;W;eJS131;1;\"\"").Pin);
 
             // The saved selection comes back through the main window's start steps.
             File.WriteAllLines(Path.Combine(folder, "1_Devices.dat"), new[] { "eJS131" });
@@ -193,6 +202,9 @@ namespace Tests
             Assert.Equal(3, model.Judges.Select(j => j.Pin).Distinct().Count());
             Assert.All(model.Judges, j => Assert.InRange(int.Parse(j.Pin), 1000, 9999));
             Assert.True(model.DataChanged);
+            model.ImportDirectoryName = folder;
+            Assert.Equal(new[] { "A", "B", "C" }, model.Judges.Select(j => j.Sign).ToArray());
+            Assert.Equal("4711", model.Judges[0].Pin);
             model.ImportJudgesCommand.Execute(null);
             Assert.False(model.DataChanged);
             Assert.Equal(model.Judges[1].Pin, File.ReadAllLines(Path.Combine(folder, "PinsJudges.csv"))[1].Split(';')[2]);

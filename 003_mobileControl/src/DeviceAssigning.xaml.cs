@@ -82,6 +82,8 @@ namespace mobileControl
                 var used = new List<Device>();
                 foreach (var judge in _judges)
                 {
+                    if (judge.Device != null)
+                        devices.Add(judge.Device);
                     judge.DeviceId = devices[number].Id;
                     judge.Device = devices[number];
                     used.Add(devices[number]);
@@ -112,6 +114,8 @@ namespace mobileControl
 				var judge = (Judge)ListJudges.SelectedItem;
 				var device = (Device)ListDevices.SelectedItem;
 
+				if (judge.Device != null)
+					devices.Add(judge.Device);
 				judge.DeviceId = device.Id;
 				judge.Device = device;
 

@@ -115,11 +115,13 @@ namespace mobileControl.Model
         }
 
         /// <summary>
-        /// Only the "all" bucket is reset; per-dance buckets from finals keep their values.
+        /// Only the "all" bucket and the total are reset; per-dance buckets from finals keep their
+        /// values.
         /// </summary>
         public void ClearMarking()
         {
             this.Judgements.Clear();
+            this.TotalSumMarks = 0;
             if (this.SumMarking.ContainsKey("all"))
             {
                 this.SumMarking.Remove("all");
@@ -196,6 +198,8 @@ namespace mobileControl.Model
                 judgement = new Judgement() { Judge = judge, Dance = dance };
                 this.Judgements.Add(judgement);
             }
+            // 1 when this judge's cross is already counted, else 0.
+            int oldValue = judgement.Value;
             if (context.Type == 1)
             {//Normal Round
                 switch (marking)
@@ -224,13 +228,15 @@ namespace mobileControl.Model
                     case "X":
                         judgement.Value = 1;
                         judgement.Others = 0;
-                        this.TotalSumMarks += 1;
+                        this.TotalSumMarks += 1 - oldValue;
                         break;
                     case "1":
+                        this.TotalSumMarks -= oldValue;
                         judgement.Value = 0;
                         judgement.Others = 1;
                         break;
                     case "2":
+                        this.TotalSumMarks -= oldValue;
                         judgement.Value = 0;
                         judgement.Others = 2;
                         break;
@@ -273,10 +279,10 @@ namespace mobileControl.Model
             else
             {
 
-                // For an existing item the value is added again as a delta; repeated X marks
-                // increase the sum each time.
+                // For an existing item only the change of the cross is added, so a repeated X or
+                // L leaves the sum as it is and a 1 or 2 over a cross lowers it.
                 if (context.Type == 1)
-                    sumMarking[judgeSign] = sumMarking[judgeSign] + judgement.Value;
+                    sumMarking[judgeSign] = sumMarking[judgeSign] + (judgement.Value > 0 ? judgement.Value : 0) - oldValue;
                 else
                     sumMarking[judgeSign] = judgement.Value;
             }

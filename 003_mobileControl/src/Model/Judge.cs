@@ -83,9 +83,10 @@ namespace mobileControl.Model
             {
                 if (_device != value)
                 {
+                    // The handler moves from the previous device to the new one.
+                    if (_device != null)
+                        _device.PropertyChanged -= new PropertyChangedEventHandler(Device_PropertyChanged);
                     _device = value;
-                    // The handler is attached to each new device but never detached from the
-                    // previous one, so an old device can still raise State on this judge.
                     if (value != null)
                         _device.PropertyChanged += new PropertyChangedEventHandler(Device_PropertyChanged);
                     NotifyPropertyChanged("Device");
@@ -263,9 +264,8 @@ namespace mobileControl.Model
             DeviceId = data[5];
             // Throws if the language field is not an integer.
             Language = int.Parse(data[6]);
-            // The pin is read before the length check below, so a line with fewer than nine fields
-            // throws here.
-            Pin = data[8];
+            // A line with fewer than nine fields has no pin.
+            Pin = data.Length > 8 ? data[8] : "";
             _competitionId = competitionId;
 
             Signature = new List<Coordinate>();

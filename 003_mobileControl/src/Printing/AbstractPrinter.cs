@@ -81,6 +81,7 @@ namespace mobileControl.Printing
             tb.FontSize = FontSize;
             tb.FontFamily = new FontFamily("Arial");
             tb.HorizontalAlignment = alignment;
+            tb.TextAlignment = alignment == HorizontalAlignment.Center ? TextAlignment.Center : alignment == HorizontalAlignment.Right ? TextAlignment.Right : TextAlignment.Left;
             tb.FontWeight = Weight;
             // Centimetres to units, e.g. 3 cm × 96 / 2.54 ≈ 113.4.
             tb.Width = Width * 96 / 2.54;

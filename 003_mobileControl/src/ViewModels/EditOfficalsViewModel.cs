@@ -97,14 +97,15 @@ namespace mobileControl.ViewModels
             // read PINs from last import
             string fileName = mobileControlSettings.Default.PathToTPSSettings + "\\PinsJudges.csv";
             // Each CSV line is sign;name;pin;deviceId as SaveData writes it, and field 0 keys the
-            // PIN in field 2. A sign listed twice makes Add throw.
+            // PIN in field 2. A sign listed twice keeps its last PIN; a short line is passed over.
             if (File.Exists(fileName))
             {
                 StreamReader filePins = new StreamReader(fileName);
                 while (!filePins.EndOfStream)
                 {
                     string[] words = filePins.ReadLine().Split(';');
-                    pins.Add(words[0], words[2]);
+                    if (words.Length > 2)
+                        pins[words[0]] = words[2];
                 }
                 filePins.Close();
             }
@@ -117,7 +118,8 @@ namespace mobileControl.ViewModels
                 return;
             }
 
-            // read Judges
+            // read Judges, replacing those of an earlier import
+            this.Judges.Clear();
             var file = new StreamReader(officialsFileName);
             RandomNumberGenerator rand = RandomNumberGenerator.Create();
             // For PinLength 4, pinmin is 1000 and pinmax 9999, so new PINs fall in 1000..9998 and
@@ -149,6 +151,7 @@ namespace mobileControl.ViewModels
                     while (dbl != null)
                     {
                         j.Pin = NextPin(rand, pinmin, pinmax).ToString();
+                        saveNeeded = true;
                         dbl = Judges.FirstOrDefault(jx => jx.Pin == j.Pin);
                     }
 

@@ -197,6 +197,7 @@ namespace com.obvevo.XD_Server
 
             remoteIPEndPoint.Port = 9095;
             sendConfig.Send(sendBytes, sendBytes.Length, remoteIPEndPoint);
+            sendConfig.Close();
             loggingAction.Invoke("Paket gesendet an: " + remoteIPEndPoint + ": " + device);
         }
     }
