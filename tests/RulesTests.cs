@@ -59,6 +59,9 @@ namespace Tests
             Assert.Equal(new[] { 2m, 1m, 3m, 4m }, PlacesForDance(
                 new[] { 2, 2, 1, 3, 4 }, new[] { 1, 1, 2, 4, 3 }, new[] { 3, 4, 3, 1, 2 }, new[] { 4, 3, 4, 2, 1 }));
             Assert.Equal(new[] { 1.5m, 1.5m }, PlacesForDance(new[] { 1, 2 }, new[] { 2, 1 }));
+            // Six judges: three firsts are no majority, so the first place goes by "2nd or better".
+            Assert.Equal(new[] { 2m, 1m, 3m }, PlacesForDance(
+                new[] { 1, 1, 1, 3, 3, 3 }, new[] { 2, 2, 2, 2, 1, 1 }, new[] { 3, 3, 3, 1, 2, 2 }));
         }
 
         private class NoStatus : IStatusReporter
@@ -130,6 +133,18 @@ namespace Tests
             {
                 new[] { 1, 1, 1, 1, 1, 2, 2, 2, 1, 1 }, new[] { 2, 2, 2, 2, 2, 1, 1, 1, 2, 2 }
             }, 5));
+            // Two dances, three judges: 3 of 6 firsts are no majority; at "2nd or better" the
+            // second couple has 5 marks against 4.
+            Assert.Equal(new[] { 2, 1, 3 }, SkatingFinal(new[]
+            {
+                new[] { 1, 1, 3, 2, 3, 1 }, new[] { 2, 2, 2, 1, 1, 3 }, new[] { 3, 3, 1, 3, 2, 2 }
+            }, 3));
+            // Three couples tied through rule 10; rule 11 gives the first two 7 marks of 2nd or
+            // better each and the third 4, so the first two share place 1 and the third is 3rd.
+            Assert.Equal(new[] { 1, 1, 3 }, SkatingFinal(new[]
+            {
+                new[] { 1, 1, 2, 3, 2, 2, 2, 3, 1 }, new[] { 2, 2, 1, 1, 1, 3, 3, 2, 2 }, new[] { 3, 3, 3, 2, 3, 1, 1, 1, 3 }
+            }, 3));
         }
 
         [Fact]
@@ -186,6 +201,11 @@ namespace Tests
             var classes = new[] { finalist(1, adult, c), finalist(2, adult, d), finalist(3, adult, c), finalist(4, adult, d) };
             new DTVPointCalculator().CalculatePoints(classes);
             Assert.Equal(new int?[] { 1, 2, 0, 0 }, classes.Select(p => p.RankingPoints).ToArray());
+
+            // A finalist without a class gets no points, and the others still get theirs.
+            var noClass = new[] { finalist(1, adult, d), finalist(2, adult, null), finalist(3, adult, d) };
+            new DTVPointCalculator().CalculatePoints(noClass);
+            Assert.Equal(new int?[] { 2, null, 0 }, noClass.Select(p => p.RankingPoints).ToArray());
         }
 
         [Fact]
@@ -197,7 +217,8 @@ namespace Tests
                 // An official of no competition, so that officials and their entries differ in id.
                 context.Officials.Add(new Official { Firstname = "Other", Lastname = "Official", Sign = "Z" });
                 context.SaveChanges();
-                var round = AddFinal(context, new[] { new[] { 1, 2 }, new[] { 2, 1 } }, false, 1);
+                // Couple 12 has no marking in the second dance.
+                var round = AddFinal(context, new[] { new[] { 1, 2 }, new[] { 2, 1 } }, true, 1);
                 var client = new Client();
                 var sender = new WdsfResultSender(client, context, new NoStatus());
                 Assert.Contains("not numeric", sender.SendResult(round.Id));
@@ -224,8 +245,15 @@ namespace Tests
                     var judgeId = int.Parse(round.Competition.Officials.Single(o => o.Role.Id == 1).ExternalId);
                     Assert.Equal(judgeId, wdsfRound.Dances[1].Scores.Single().OfficialId);
                     Assert.Equal(type == MarkingTypes.MarkForCouple ? (object)true : type == MarkingTypes.Dance_PCMC ? 10m : (object)8.5m, scores[type](wdsfRound.Dances[1].Scores.Single()));
+                    var missing = client.GetCoupleParticipant(couples.Single(p => p.StartNumber == "12").Id).Rounds.Single().Dances[1];
+                    Assert.Equal(type == MarkingTypes.MarkForCouple ? 1 : 0, missing.Scores.Count);
                 }
                 Assert.Equal("Adjudicator", client.Get<OfficialDetail>(new Uri("memory://wdsf/official/" + round.Competition.Officials.Single(o => o.Role.Id == 1).ExternalId)).Task);
+                // A judge without a WDSF id gives no scores; the rest is still sent.
+                round.Competition.Officials.Single(o => o.Role.Id == 1).ExternalId = "";
+                context.SaveChanges();
+                new WdsfResultSender(client, context, new NoStatus()).SendResult(round.Id);
+                Assert.Empty(client.GetCoupleParticipant(client.GetCoupleParticipants(4711).Single(p => p.StartNumber == "11").Id).Rounds.Single().Dances[1].Scores);
             }
         }
 
@@ -240,7 +268,7 @@ namespace Tests
             try
             {
                 var competition = new Competition { Title = "Adult D Standard", Participants = new List<Participant> { new Participant { Number = 11 }, new Participant { Number = 12 } } };
-                var engine = new TransformTemplateEngine("report.cshtml");
+                var engine = new TransformTemplateEngine(Path.Combine(folder, "report.cshtml"));
                 Assert.Equal("<h1>Adult D Standard</h1><p>11</p><p>12</p>", engine.Process(competition));
                 Assert.Null(new TransformTemplateEngine("broken.cshtml").CurrentTemplate);
             }

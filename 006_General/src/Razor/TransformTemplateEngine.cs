@@ -57,9 +57,9 @@ namespace General.Razor
             AssemblyName[] references = execAssembly.GetReferencedAssemblies();
             foreach (AssemblyName name in references)
             {
-                if (name.FullName.Substring(0, name.FullName.IndexOf(",")) == args.Name.Substring(0, args.Name.IndexOf(",")))
+                if (name.FullName.Substring(0, name.FullName.IndexOf(",")) == args.Name.Split(',')[0])
                 {
-                    path = @"C:\Myassemblies\" + args.Name.Substring(0, args.Name.IndexOf(",")) + ".dll";
+                    path = @"C:\Myassemblies\" + args.Name.Split(',')[0] + ".dll";
                     break;
                 }
             }
@@ -84,7 +84,7 @@ namespace General.Razor
             Type type = asm.GetType("RazorOutput.Template");
             if (type == null)
             {
-                System.Diagnostics.Debug.WriteLine("Could not find type RazorOutput.Template in assembly {0}", asm.FullName);
+                System.Diagnostics.Debug.WriteLine(String.Format("Could not find type RazorOutput.Template in assembly {0}", asm.FullName));
                 return;
             }
 
@@ -104,9 +104,9 @@ namespace General.Razor
             CurrentTemplate = null;
 
             // The tick count makes the name unique per call, so the cached-assembly branch below
-            // is reached only if two compilations land on the same tick. Backslashes are replaced
-            // so the template path fits in one file name.
-            var outputAssemblyName = String.Format("Temp_{0}_{1}.dll", templateFile.Replace("\\", "_"), DateTime.Now.Ticks);
+            // is reached only if two compilations land on the same tick. Path separators and drive
+            // colons are replaced so the template path fits in one file name.
+            var outputAssemblyName = String.Format("Temp_{0}_{1}.dll", templateFile.Replace("\\", "_").Replace("/", "_").Replace(":", "_"), DateTime.Now.Ticks);
 
             if (File.Exists(outputAssemblyName))
             {

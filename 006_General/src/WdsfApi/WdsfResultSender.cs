@@ -132,8 +132,10 @@ namespace General.WdsfApi
                                                                        && m.Round.Id == round.Id 
                                                                        && m.Participant.Id == participant.Id );
 
-              // Throws if the judge's external id is null or not numeric.
-              int officialExtId = int.Parse(judge.ExternalId);
+              // A judge without a marking, or without a numeric external id, gives no score.
+              int officialExtId;
+              if (marking == null || !int.TryParse(judge.ExternalId, out officialExtId))
+                  continue;
               var score = new OnScale2Score {OfficialId = officialExtId};
               // One marking fills only one component, chosen by MarkingComponent; the other
               // components keep their default values.
@@ -164,7 +166,9 @@ namespace General.WdsfApi
               Marking marking =
                   _context.Markings.SingleOrDefault(
                       m => m.Judge.Id == judge.Official.Id && m.Dance.Id == danceRound.Dance.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id);
-              int officialExtId = int.Parse(judge.ExternalId);
+              int officialExtId;
+              if (marking == null || !int.TryParse(judge.ExternalId, out officialExtId))
+                  continue;
               // The four marks map in the order A to PB, B to MM, C to PS, D to CP.
               var score = new OnScaleScore { OfficialId = officialExtId , PB = (decimal)marking.MarkA, MM = (decimal)marking.MarkB, PS = (decimal)marking.MarkC, CP = (decimal)marking.MarkD};
               wdsfDance.Scores.Add(score);
@@ -178,7 +182,9 @@ namespace General.WdsfApi
               Marking marking =
                   _context.Markings.SingleOrDefault(
                       m => m.Judge.Id == judge.Official.Id && m.Dance.Id == danceRound.Dance.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id);
-              int officialExtId = int.Parse(judge.ExternalId);
+              int officialExtId;
+              if (!int.TryParse(judge.ExternalId, out officialExtId))
+                  continue;
               // A missing marking or a mark of zero or less is sent as "not set".
               var score = new MarkScore {OfficialId = officialExtId, IsSet = marking != null && marking.Mark > 0};
               wdsfDance.Scores.Add(score);

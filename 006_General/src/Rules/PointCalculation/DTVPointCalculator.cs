@@ -21,7 +21,8 @@ namespace General.Rules.PointCalculation
             // Distinct after OrderBy keeps the sorted order, so First later yields the lowest
             // OrderWhenCombined among finalists.
             var agegroups = winnerCouple.Select(p => p.AgeGroup).OrderBy(a=>a.OrderWhenCombined).Distinct();
-            var classes = winnerCouple.Select(p => p.Class).OrderBy(c=>c.OrderWhenCombined).Distinct();
+            // Finalists without a class get no points and do not count as a class.
+            var classes = winnerCouple.Select(p => p.Class).Where(c => c != null).OrderBy(c=>c.OrderWhenCombined).Distinct();
 
             foreach (var participant in winnerCouple)
             {
@@ -59,7 +60,7 @@ namespace General.Rules.PointCalculation
                 return;
             }
 
-            var lpants = participants.Where(p=>p.Class.OrderWhenCombined == participant.Class.OrderWhenCombined);
+            var lpants = participants.Where(p=>p.Class != null && p.Class.OrderWhenCombined == participant.Class.OrderWhenCombined);
             CalculatePointsUncombined(lpants, participant);
         }
 

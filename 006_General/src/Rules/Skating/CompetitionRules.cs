@@ -226,9 +226,9 @@ namespace General.Rules.Skating
         {
             IList<SkatingFinalDanceScoreViewModel> candidates;
             int count, rank;
-            // The absolute majority is more than half the judges, rounded up: 7 judges give 4 and
-            // 6 judges give 3.
-            var absoluteMajority = (int)Math.Ceiling(adjudicatorCount / 2.0M);
+            // The absolute majority is more than half the judges: 7 judges give 4 and 6 judges
+            // give 4.
+            var absoluteMajority = adjudicatorCount / 2 + 1;
             SkatingFinalDanceScoreViewModel onlyCandidate;
             ClearRanks(rule5Candidates);
 
@@ -527,7 +527,7 @@ namespace General.Rules.Skating
         private static void SkatingRule8(IList<SkatingFinalDanceScoreViewModel> rule8Candidates, int rank, int calculationIndex, int adjudicatorCount)
         {
             int count;
-            var absoluteMajority = (int)Math.Ceiling(adjudicatorCount / 2.0M);
+            var absoluteMajority = adjudicatorCount / 2 + 1;
 
             // Rule 8 starts one column after the column in which rule 5 found no majority.
             calculationIndex++;
@@ -762,9 +762,9 @@ namespace General.Rules.Skating
             // this time the count takes place over the marks of all dances, the majority is taken over all those marks
 
             var rankLimit = rank;
-            // The majority is taken over every mark from all dances, e.g. 4 dances and 5 judges
-            // give ceil(20 / 2) = 10.
-            var majority = (int)Math.Ceiling(allFinalDances.Count * totalAdjudicators /  2.0M);
+            // The majority is more than half of every mark from all dances, e.g. 4 dances and 5
+            // judges give 20 / 2 + 1 = 11.
+            var majority = allFinalDances.Count * totalAdjudicators / 2 + 1;
 
             for (int i = 0; i < rule11Candidates.Count; i++)
             { 
@@ -826,16 +826,17 @@ namespace General.Rules.Skating
                             result.SkatingLog.Add("Rule 11 -> Assigned rank " + rank);
 
                         }
-                        // A group of exactly two is neither placed nor logged as tied here. Its
-                        // members keep Rank 0, so SkatingFinalRound gives the whole tie its
-                        // starting rank only when the first member of the tie is unplaced.
-                        if (candidates.Count > 2)
+                        // A group that rule 11 cannot split shares its rank.
+                        if (candidates.Count > 1)
                         {
+                            foreach (var participant in candidates)
+                            {
+                                participant.Rank = rank;
+                            }
                             SkatingLogForAll(candidates, "Rule 11 -> Tied on rank " + rank);
                         }
-                        // rank moves on by one per count group, not per couple, so a tied group
-                        // takes up only one place here.
-                        rank++;
+                        // rank moves on by one per couple, so a tied group takes up its places.
+                        rank += candidates.Count;
                     }
 
                     break;
