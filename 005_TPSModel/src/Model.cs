@@ -89,7 +89,7 @@ namespace TPSModel
         /// </summary>
         private void LoadInfFile(string path)
         {
-            StreamReader reader = new StreamReader(path, Encoding.UTF7);
+            StreamReader reader = new StreamReader(path, Encoding.GetEncoding(_codePage));
             while (reader.EndOfStream == false)
             {
                 var line = TPSSplitter(reader.ReadLine());
@@ -200,7 +200,7 @@ namespace TPSModel
                 var parts = TPSSplitter(data);
                 int minid = 0;
                 // A missing or non-numeric MIN leaves 0.
-                int.TryParse(parts[4], out minid);
+                int.TryParse(parts.Length > 4 ? parts[4] : null, out minid);
                 var o = new Offical()
                 {
                     Club = parts[3],
