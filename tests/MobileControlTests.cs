@@ -186,7 +186,7 @@ namespace Tests
             var restarted = new MobileModel();
             restarted.LoadCompetitions();
             foreach (var competition in restarted.Competitions)
-                competition.ReadSelectdDevices(restarted);
+                competition.ReadSelectedDevices(restarted);
             Assert.Equal("eJS131", restarted.Competitions[0].SelectedDevices.Single().Id);
         }
 

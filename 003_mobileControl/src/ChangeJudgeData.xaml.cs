@@ -31,11 +31,11 @@ namespace mobileControl
 				foreach (var device in MainWindow.Context.Devices)
 					devices.Add(device);
 				
-				foreach (var judge1 in competition.Judges)
+				foreach (var competitionJudge in competition.Judges)
 				{
 					
-					if (judge1.Device != null)
-						devices.Remove(judge1.Device);
+					if (competitionJudge.Device != null)
+						devices.Remove(competitionJudge.Device);
 
 
 

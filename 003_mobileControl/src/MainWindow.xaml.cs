@@ -28,7 +28,7 @@ namespace mobileControl
             ListLog.ItemsSource = Context.Log;
             Context.LoadCompetitions();
             foreach (var competition in Context.Competitions)
-                competition.ReadSelectdDevices(Context);
+                competition.ReadSelectedDevices(Context);
             CommunicationHandler.StartReceiving(Context, action => Dispatcher.Invoke(action), PrintSheet);
             autoConfigThread = new AutoConfigThread(mobileControlSettings.Default.AccessPoints,
                 (name, address) => Dispatcher.Invoke(() => Context.GetDevice(name).Online = true),

@@ -209,7 +209,7 @@ namespace mobileControl.Model
         /// counter % 6, so the seventh key byte can be reached only by wrapping, never as the
         /// start. Example: counter 8 starts at index 2, so "AB" becomes 'A'+3, 'B'+4 = "DF".
         /// </summary>
-        private string EncyptString(string str,int counter)
+        private string EncryptString(string str,int counter)
         {
             int intCounter= counter % 6; // counter
             string result="";
@@ -307,7 +307,7 @@ namespace mobileControl.Model
                     {
                         // The counter advances per couple line, so each line starts at a different
                         // key position.
-                        line = EncyptString(line,counter);
+                        line = EncryptString(line,counter);
                     }
                     resultFile.WriteLine(line);
                     counter ++;
@@ -388,7 +388,7 @@ namespace mobileControl.Model
         /// selection untouched, and ids no longer present in context.Devices are skipped. Entries
         /// are added to the current list, so calling this twice duplicates them.
         /// </summary>
-        public void ReadSelectdDevices(DataModel context)
+        public void ReadSelectedDevices(DataModel context)
         {
             string path = mobileControlSettings.Default.DataPath + "\\" + this.id + "_Devices.dat";
             if (!File.Exists(path))

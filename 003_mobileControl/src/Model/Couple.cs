@@ -138,10 +138,8 @@ namespace mobileControl.Model
             // SingleOrDefault throws if the list ever holds two judgements for the same dance and
             // judge.
             Judgement judgement = this.Judgements.SingleOrDefault(j => j.Dance.Code == danceCode && j.Judge.Sign == judgeSign);
-            bool newItem=false;
             if (judgement == null)
             {
-                newItem=true;
                 var judge = context.Judges.SingleOrDefault(j => j.Sign == judgeSign);
                 var dance = context.Dances.SingleOrDefault(d => d.Code == danceCode);
                 judgement = new Judgement() { Judge = judge, Dance = dance };
@@ -258,11 +256,10 @@ namespace mobileControl.Model
                 else
                     judgement.Value = 0;
             }
-            int markingValue = 0;
             Dictionary<string, int> sumMarking = this.GetSumMarkingForDance(context.Type, danceCode);
             if (!sumMarking.ContainsKey(judgeSign))
             {
-                sumMarking.Add(judgeSign, markingValue);
+                sumMarking.Add(judgeSign, 0);
             }
             if (newItem)
             {

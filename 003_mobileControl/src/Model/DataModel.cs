@@ -75,7 +75,7 @@ namespace mobileControl.Model
                 competition.HeatStrings.Add(line);
             foreach (var line in ReadLines(id, "_Wr.dat"))
                 Read(id, line, () => competition.Judges.Add(new Judge(id, line)));
-            // The devices of a saved selection are made known, so that ReadSelectdDevices finds them.
+            // The devices of a saved selection are made known, so that ReadSelectedDevices finds them.
             foreach (var line in ReadLines(id, "_Devices.dat"))
                 GetDevice(line);
             return competition;

@@ -8,11 +8,11 @@ namespace mobileControl.Model
     /// </summary>
     public class Device : DataObject
     {
-        private string _Id;
-        private int _Battery;
-        private DeviceStates _State;
+        private string _id;
+        private int _battery;
+        private DeviceStates _state;
         private bool _isOnline;
-        private bool _isLoading;
+        private bool _isCharging;
         private string _dance;
         private int _marks;
         private int _heat;
@@ -25,13 +25,13 @@ namespace mobileControl.Model
         {
             get
             {
-                return _Id;
+                return _id;
             }
             set
             {
-                if (this._Id != value)
+                if (this._id != value)
                 {
-                    this._Id = value;
+                    this._id = value;
                     this.NotifyPropertyChanged("Id");
                 }
             }
@@ -41,13 +41,13 @@ namespace mobileControl.Model
         {
             get
             {
-                return _Battery;
+                return _battery;
             }
             set
             {
-                if (this._Battery != value)
+                if (this._battery != value)
                 {
-                    this._Battery = value;
+                    this._battery = value;
                     this.NotifyPropertyChanged("Battery");
                 }
             }
@@ -75,16 +75,16 @@ namespace mobileControl.Model
         {
             get
             {
-                return _State;
+                return _state;
             }
             set
             {
-                if (this._State != value)
+                if (this._state != value)
                 {
-                    this._State = value;
+                    this._state = value;
                     // Entering the cleared state resets the last message type so that the next
                     // message is detected again.
-                    if (_State == DeviceStates.StartNoData)//[12] Clear Without Heat: This enables the last message to be better controlled. 
+                    if (_state == DeviceStates.StartNoData)//[12] Clear Without Heat: This enables the last message to be better controlled. 
                         this.LastMessageType = 0;
                     this.NotifyPropertyChanged("State");
                 }
@@ -111,13 +111,13 @@ namespace mobileControl.Model
         {
             get
             {
-                return _isLoading;
+                return _isCharging;
             }
             set
             {
-                if (this._isLoading != value)
+                if (this._isCharging != value)
                 {
-                    this._isLoading = value;
+                    this._isCharging = value;
                     this.NotifyPropertyChanged("IsCharging");
                 }
             }

@@ -298,9 +298,8 @@ namespace mobileControl.Model
 
         /// <summary>Build a string for TPS Sync Files</summary>
         /// <returns>String with correct format</returns>
-        public string GetCSVData(string CompId)
+        public string GetCSVData(string competitionId)
         {
-            string result = "";
             string sig = "";
 
             // Signature must be non-null here; an empty one writes an empty quoted field.
@@ -308,7 +307,7 @@ namespace mobileControl.Model
             {
                 // Doubled quotes escape the inner quotes because the whole block is wrapped in
                 // quotes below, mirroring the format the constructor reads.
-                sig = string.Format("\"\"{0}\"\";\"\"{1}\"\";{2}", CompId, Sign, Signature.Count());
+                sig = string.Format("\"\"{0}\"\";\"\"{1}\"\";{2}", competitionId, Sign, Signature.Count());
                 foreach (Coordinate c in Signature)
                 {
                     sig += string.Format(";\"\"{0};{1};{2};{3}\"\"", c.X1, c.Y1, c.X2, c.Y2);
@@ -318,9 +317,7 @@ namespace mobileControl.Model
 
             // A loaded Device's id wins over the stored DeviceId; an empty pin is written as an
             // empty quoted field.
-            result = string.Format("{0};{1};{2};{3};{4};{5};{6};\"{7}\";{8};\"\";\"\"", Sign, FirstName, LastName, Country, Chapter, Device != null ? Device.Id : DeviceId, Language, sig, string.IsNullOrEmpty(Pin) ? "\"\"" : Pin);
-
-            return result;
+            return string.Format("{0};{1};{2};{3};{4};{5};{6};\"{7}\";{8};\"\";\"\"", Sign, FirstName, LastName, Country, Chapter, Device != null ? Device.Id : DeviceId, Language, sig, string.IsNullOrEmpty(Pin) ? "\"\"" : Pin);
         }
 
         /// <summary>

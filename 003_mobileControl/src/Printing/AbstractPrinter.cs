@@ -18,11 +18,11 @@ namespace mobileControl.Printing
     public abstract class AbstractPrinter
     {
         protected FixedDocument doc;
-        bool _PageNumbers = false;
+        bool _pageNumbers = false;
 
         public FixedDocument Document { get { return doc; } }
 
-        protected abstract void AddCommenContent(FixedPage page);
+        protected abstract void AddCommonContent(FixedPage page);
         public AbstractPrinter()
         {            
             doc = new FixedDocument();
@@ -35,15 +35,15 @@ namespace mobileControl.Printing
         {
             get
             {
-                return _PageNumbers;
+                return _pageNumbers;
             }
             set
             {
-                _PageNumbers = value;
+                _pageNumbers = value;
             }
 
         }
-        public FixedPage createPage()
+        public FixedPage CreatePage()
         {
             PageContent content = new PageContent();
             FixedPage page = new FixedPage();
@@ -51,7 +51,7 @@ namespace mobileControl.Printing
             doc.Pages.Add(content);
             page.Background = Brushes.White;
             // Runs after the page joins the document, so subclass content is on every page.
-            AddCommenContent(page);
+            AddCommonContent(page);
             return page;
         }
 
@@ -104,13 +104,13 @@ namespace mobileControl.Printing
             Page.Children.Add(bo);
         }
                
-        protected void AddBox(FixedPage Page, double Top, double Left, double Heigh, double Width)
+        protected void AddBox(FixedPage Page, double Top, double Left, double Height, double Width)
         {
             Border b = new Border();
             b.BorderThickness = new Thickness(1);
             b.BorderBrush = Brushes.Black;
             b.Width = Width * 96 / 2.54;
-            b.Height = Heigh * 96 / 2.54;
+            b.Height = Height * 96 / 2.54;
 
             FixedPage.SetLeft(b, 96 * Left / 2.54);
             FixedPage.SetTop(b, 96 * Top / 2.54);

@@ -15,10 +15,10 @@ namespace mobileControl.Printing
         Competition _competition;
         double _vertical;
 
-        protected override void AddCommenContent(FixedPage page)
+        protected override void AddCommonContent(FixedPage page)
         {
             AddText(page, "(c) 2012 Example Software Ltd, Germany", 28, 2, 8);
-            // Uses _competition, so it must be set before the first createPage.
+            // Uses _competition, so it must be set before the first CreatePage.
             AddText(page, _competition.Title + " " + _competition.AgeGroup + " / " + _competition.Round, 1, 1, 12);
             string marks = (_competition.MarksFrom == _competition.MarksTo) ? string.Format("{0} Marks", _competition.MarksFrom) : string.Format("{0} - {1} Marks", _competition.MarksFrom, _competition.MarksTo);
             AddText(page, marks, 1, 18, 12);
@@ -103,7 +103,7 @@ namespace mobileControl.Printing
             double vertical = 3;
             _competition = competition;
 
-            _currentPage = createPage();
+            _currentPage = CreatePage();
 
             for (int i = 0; i < competition.Couples.Count; )
             {
@@ -118,7 +118,7 @@ namespace mobileControl.Printing
                     // block, 26 cm leaves room for the signature.
                     if (vertical > 28 - _competition.Dances.Count - 3)
                     {
-                        _currentPage = createPage();
+                        _currentPage = CreatePage();
                         vertical = 1.5;
                     }
                 }
@@ -126,7 +126,7 @@ namespace mobileControl.Printing
                 {
                     if (vertical > 26)
                     {
-                        _currentPage = createPage();
+                        _currentPage = CreatePage();
                         vertical = 1.5;
                     }
                 }

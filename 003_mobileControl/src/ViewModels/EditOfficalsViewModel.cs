@@ -68,7 +68,7 @@ namespace mobileControl.ViewModels
 
         public EditOfficalsViewModel()
         {
-            SelectDirectoryCommand = new RelayCommand(SelectDirectoy);
+            SelectDirectoryCommand = new RelayCommand(SelectDirectory);
             ImportJudgesCommand = new RelayCommand(SaveData);
             Judges = new ObservableCollection<Judge>();
             PinLength = mobileControlSettings.Default.PinLength;
@@ -161,7 +161,7 @@ namespace mobileControl.ViewModels
             file.Close();
         }
 
-        private void SelectDirectoy()
+        private void SelectDirectory()
         {
             FolderBrowserDialog dlg = new FolderBrowserDialog();
             dlg.ShowNewFolderButton = false;

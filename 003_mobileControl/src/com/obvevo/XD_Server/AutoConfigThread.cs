@@ -174,11 +174,11 @@ namespace com.obvevo.XD_Server
         /// Calls onLoginAction
         /// </summary>
         /// <param name="deviceName"></param>
-        private void OnDeviceLogon(string deviceName, IPAddress ipAddeAddress)
+        private void OnDeviceLogon(string deviceName, IPAddress ipAddress)
         {
             if (onLoginAction != null)
             {
-                onLoginAction(deviceName, ipAddeAddress);
+                onLoginAction(deviceName, ipAddress);
             }
         }
 
