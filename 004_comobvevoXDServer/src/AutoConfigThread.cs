@@ -152,9 +152,9 @@ namespace com.obvevo.XD_Server
         {
             UdpClient client = new UdpClient();
             UnicodeEncoding enc = new UnicodeEncoding();
-            var byts  = enc.GetBytes(device);
+            var bytes  = enc.GetBytes(device);
             remoteIPEndPoint.Port = 9095;
-            client.Send(byts, byts.Length, remoteIPEndPoint);
+            client.Send(bytes, bytes.Length, remoteIPEndPoint);
             client.Close();
             ServerCore.WriteLine("send configuration to: " + remoteIPEndPoint + ": " + device);
         }

@@ -13,7 +13,7 @@ namespace com.obvevo.XD_Server
         {
         }
 
-        protected override void HandleIncommingConnection(Socket socket)
+        protected override void HandleIncomingConnection(Socket socket)
         {
             int count = 0;
             while (socket.Available < 1)
@@ -64,7 +64,7 @@ namespace com.obvevo.XD_Server
             byte[] hashBytes = new byte[2 * 1024];
             FileStream fis = new FileStream(fullfilename, FileMode.Open, FileAccess.Read, FileShare.Read);
             BinaryReader brd = new BinaryReader(fis);
-            int num = 1;
+            int bytesRead = 1;
 
             MD5 md = MD5.Create();
 
@@ -78,12 +78,12 @@ namespace com.obvevo.XD_Server
             socket.Send(data,0,3, SocketFlags.None);
                 
 
-            while (num > 0)
+            while (bytesRead > 0)
             {
-                num = brd.Read(data, 0, data.Length);
-                socket.Send(data, 0, num, SocketFlags.None);
-                if (num > 0)
-                    md.TransformBlock(data, 0, num, hashBytes, 0);
+                bytesRead = brd.Read(data, 0, data.Length);
+                socket.Send(data, 0, bytesRead, SocketFlags.None);
+                if (bytesRead > 0)
+                    md.TransformBlock(data, 0, bytesRead, hashBytes, 0);
                 else
                     md.TransformFinalBlock(data, 0, 0);
             }

@@ -29,7 +29,7 @@ namespace com.obvevo.XD_Server
             Socket sck = (Socket)socket;
             try
             {
-                HandleIncommingConnection(sck);
+                HandleIncomingConnection(sck);
             }
             catch (Exception ex)
             {
@@ -47,8 +47,8 @@ namespace com.obvevo.XD_Server
                 while (true)
                 {
                     Socket serverSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                    IPAddress ipAdress = IPAddress.Parse("0.0.0.0");                    
-                    IPEndPoint ep = new IPEndPoint(ipAdress, _localPort);
+                    IPAddress ipAddress = IPAddress.Parse("0.0.0.0");                    
+                    IPEndPoint ep = new IPEndPoint(ipAddress, _localPort);
                     serverSocket.Bind(ep);
                     while (true)
                     {
@@ -88,6 +88,6 @@ namespace com.obvevo.XD_Server
             throw new NotSupportedException();
         }
 
-        protected abstract void HandleIncommingConnection(Socket socket);
+        protected abstract void HandleIncomingConnection(Socket socket);
     }
 }

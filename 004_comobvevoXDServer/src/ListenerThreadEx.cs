@@ -1,7 +1,5 @@
 using System;
-using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using com.obvevo.Common;
@@ -21,15 +19,7 @@ namespace com.obvevo.XD_Server
         public ListenerThreadEx(int port)
         {
             _port = port;
-
-            var serverIp = NetworkInterface.GetAllNetworkInterfaces()
-                .SelectMany(ni => ni.GetIPProperties().UnicastAddresses)
-                .Where(ua => ua.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(ua.Address))
-                .Select(ua => ua.Address).FirstOrDefault();
-
             _tcpListener = new TcpListener(IPAddress.Any, port);
-
-
         }
         
         public void Start()
@@ -52,10 +42,8 @@ namespace com.obvevo.XD_Server
 
         static private void ReceiveMessageMulti(TcpClient tcpClient)
         {
-            var count = 0;
             while (ReceiveMessage(tcpClient))
             {
-                count++;
             }
             tcpClient.Close();
         }
@@ -69,27 +57,27 @@ namespace com.obvevo.XD_Server
 
                 int totaldata = 0;
                 byte[] headerBuffer = new byte[4];
-                int dataLaenge = networkStream.Read(headerBuffer, 0, 4);
-                if (dataLaenge == 0)
+                int headerRead = networkStream.Read(headerBuffer, 0, 4);
+                if (headerRead == 0)
                 {
                     return false;
                 }
-                while (dataLaenge < 4)
+                while (headerRead < 4)
                 {
-                    int read = networkStream.Read(headerBuffer, dataLaenge, 4 - dataLaenge);
+                    int read = networkStream.Read(headerBuffer, headerRead, 4 - headerRead);
                     if (read <= 0)
                     {
                         return false;
                     }
-                    dataLaenge += read;
+                    headerRead += read;
                 }
-                var anzahl = BitConverter.ToInt32(headerBuffer, 0);
-                if (anzahl < 0 || anzahl > MaxMessageLength)
+                var messageLength = BitConverter.ToInt32(headerBuffer, 0);
+                if (messageLength < 0 || messageLength > MaxMessageLength)
                 {
                     return false;
                 }
-                byte[] buffer = new byte[anzahl];
-                if (anzahl == 1)
+                byte[] buffer = new byte[messageLength];
+                if (messageLength == 1)
                 {
                     networkStream.Write(BitConverter.GetBytes(true), 0, 1);
                     ServerCore.WriteLine("Ping von " + tcpClient.Client.RemoteEndPoint.ToString());
@@ -191,11 +179,11 @@ namespace com.obvevo.XD_Server
         {
             TcpClient tcpClient = new TcpClient();
 
-            var adress = UserManager.GetAddress(user);
+            var address = UserManager.GetAddress(user);
 
             try
             {
-                tcpClient.Connect(new IPEndPoint(adress, _port));
+                tcpClient.Connect(new IPEndPoint(address, _port));
 
                 using (var localStream = tcpClient.GetStream())
                 {

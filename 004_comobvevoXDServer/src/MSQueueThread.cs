@@ -29,38 +29,38 @@ namespace com.obvevo.XD_Server
            
         }
 
-        private static void ProcessMessage(TMQeJSMsg tps)
+        private static void ProcessMessage(TMQeJSMsg tmqMsg)
         {
-            if (tps != null)
+            if (tmqMsg != null)
             {
-                if (tps.Sender == null)
-                    tps.Sender = "";
+                if (tmqMsg.Sender == null)
+                    tmqMsg.Sender = "";
 
-                if (tps.DoCmd == null)
-                    tps.DoCmd = "";
-                if (tps.MsgData == null)
-                    tps.MsgData = "";
-                if (tps.Receiver == null)
-                    tps.Receiver = "";
+                if (tmqMsg.DoCmd == null)
+                    tmqMsg.DoCmd = "";
+                if (tmqMsg.MsgData == null)
+                    tmqMsg.MsgData = "";
+                if (tmqMsg.Receiver == null)
+                    tmqMsg.Receiver = "";
 
-                var tmqMsg = new TPSMessage
+                var tpsMessage = new TPSMessage
                                  {
-                                     FDoCmd = tps.DoCmd,
-                                     FMsgData = tps.MsgData,
-                                     FResponseId = tps.ResponseId,
-                                     FSender = tps.Sender,
-                                     FTargetId = tps.TargetId,
-                                     FTimeStamp = tps.TimeStamp,
-                                     FReceiverIP = tps.ReceiverIP,
-                                     FReceiver = tps.Receiver
+                                     FDoCmd = tmqMsg.DoCmd,
+                                     FMsgData = tmqMsg.MsgData,
+                                     FResponseId = tmqMsg.ResponseId,
+                                     FSender = tmqMsg.Sender,
+                                     FTargetId = tmqMsg.TargetId,
+                                     FTimeStamp = tmqMsg.TimeStamp,
+                                     FReceiverIP = tmqMsg.ReceiverIP,
+                                     FReceiver = tmqMsg.Receiver
                                  };
 
-                // Ensure not nuyll values
-                if (tmqMsg.FDoCmd == null) tmqMsg.FDoCmd = "";
-                if (tmqMsg.FMsgData == null) tmqMsg.FMsgData = "";
-                if (tmqMsg.FSender == null) tmqMsg.FSender = "";
+                // Ensure not null values
+                if (tpsMessage.FDoCmd == null) tpsMessage.FDoCmd = "";
+                if (tpsMessage.FMsgData == null) tpsMessage.FMsgData = "";
+                if (tpsMessage.FSender == null) tpsMessage.FSender = "";
 
-                System.Threading.Tasks.Task.Factory.StartNew(() => ServerCore.Instance.SendMessageToMobile(tmqMsg));
+                System.Threading.Tasks.Task.Factory.StartNew(() => ServerCore.Instance.SendMessageToMobile(tpsMessage));
             }
         }
         
@@ -72,18 +72,18 @@ namespace com.obvevo.XD_Server
                 var msg = _queue.EndReceive(asyncResult);
                 if (msg.Body is TMQeJSMsg)
                 {                    
-                    TMQeJSMsg tps = (TMQeJSMsg) msg.Body;
+                    TMQeJSMsg tmqMsg = (TMQeJSMsg) msg.Body;
 
-                    ProcessMessage(tps);
-                    while (tps != null)
+                    ProcessMessage(tmqMsg);
+                    while (tmqMsg != null)
                     {
                         msg = _queue.Receive(new TimeSpan(0, 0, 0, 5));
                         if (msg == null)
                         {
                             break;
                         }
-                        tps = msg.Body as TMQeJSMsg;
-                        ProcessMessage(tps);
+                        tmqMsg = msg.Body as TMQeJSMsg;
+                        ProcessMessage(tmqMsg);
                     }
                 }
             }

@@ -25,7 +25,7 @@ namespace com.obvevo.XD_Server
                     if (ServerCore.Instance.SendPingToMobile(user) == 0)
                         continue;
                     // if the user did not reply to the ping, set him to offline and send it to the controller                    
-                    TMQeJSMsg tps = new TMQeJSMsg
+                    TMQeJSMsg tmqMsg = new TMQeJSMsg
                                         {
                                             TargetId = 3,
                                             DoCmd = "",
@@ -34,7 +34,7 @@ namespace com.obvevo.XD_Server
                                             Sender = user
                                         };
                     UserManager.Logoff(user);
-                    ServerCore.Instance.SendMessageToQueue(tps);
+                    ServerCore.Instance.SendMessageToQueue(tmqMsg);
                 }                
             }
         }
