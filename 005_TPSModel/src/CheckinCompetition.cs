@@ -34,17 +34,17 @@ namespace TPSModel
         {
             // Competitor stays null when the couple has no entry in that competition;
             // SingleOrDefault throws if the start list holds the same couple twice.
-            Competitor cc;
+            Competitor competitor;
             foreach (Competition comp in list)
             {
-                cc = comp.Couples.SingleOrDefault(c => c.Couple.Id == couple.Id);
+                competitor = comp.Couples.SingleOrDefault(c => c.Couple.Id == couple.Id);
 
                 Add(
                     new CheckinCompetition()
                     {
                         Competition = comp,
                         Selected = false,
-                        Competitor = cc
+                        Competitor = competitor
                     });
             }
         }

@@ -409,9 +409,9 @@ namespace TPSModel
 
             // A per-machine touch file records when and from where the start list was last
             // written.
-            StreamWriter tt = new StreamWriter(String.Format(dataPath + "\\Touch.TuStl.{0:0000}.{1}.dat", Id, Environment.MachineName), false, Encoding.ASCII);
-            tt.WriteLine("\"{0}\";{1}", DateTime.Now.ToString(), Environment.MachineName);
-            tt.Close();
+            StreamWriter touchFile = new StreamWriter(String.Format(dataPath + "\\Touch.TuStl.{0:0000}.{1}.dat", Id, Environment.MachineName), false, Encoding.ASCII);
+            touchFile.WriteLine("\"{0}\";{1}", DateTime.Now.ToString(), Environment.MachineName);
+            touchFile.Close();
 
         }
         /// <summary>
@@ -717,11 +717,11 @@ namespace TPSModel
         /// Löst ein PropertyChanged-Event aus
         /// </summary>
         /// <param name="Property">Name der Property der das Event auslösen soll</param>
-        protected void RaiseEvent(string Property)
+        protected void RaiseEvent(string property)
         {
             // Nothing is raised while no handler is attached.
             if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(Property));
+                PropertyChanged(this, new PropertyChangedEventArgs(property));
         }
     }
 }

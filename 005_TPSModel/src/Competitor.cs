@@ -12,7 +12,7 @@ namespace TPSModel
     /// </summary>
     public class Competitor : INotifyPropertyChanged
     {
-        private TPSModel.Enumerations.CoupleState _state;
+        private CoupleState _state;
         public int Star
         {
             get;
@@ -31,7 +31,7 @@ namespace TPSModel
             }
         }
 
-        public TPSModel.Enumerations.CoupleState State
+        public CoupleState State
         {
             get
             {
@@ -49,7 +49,7 @@ namespace TPSModel
         }
         public Couple Couple { get; set; }
         public Competition Competition { get; set; }
-        public object WDSFPartisipant { get; set; }
+        public object WDSFParticipant { get; set; }
         public int Number { get; set; }
         public int PlaceFrom { get; set; }
         public int PlaceTo { get; set; }
@@ -82,13 +82,13 @@ namespace TPSModel
                 // two officials share the sign.
                 Offical judge = Model.Instance.Officals.SingleOrDefault(o => o.Sign == judgeSign);
                 
-                List<Mark> marka;
+                List<Mark> roundMarks;
                 if (Results.ContainsKey(round))
-                    marka = Results[round];
+                    roundMarks = Results[round];
                 else
                 {
-                    marka = new List<Mark>();
-                    Results.Add(round, marka);
+                    roundMarks = new List<Mark>();
+                    Results.Add(round, roundMarks);
                 }
                 // Marks are matched to dances by position; a marks list shorter than the dance
                 // list just adds fewer marks.
@@ -97,7 +97,7 @@ namespace TPSModel
                     // "X" is a cross, stored as value 1 in any round.
                     if (marks.Length > j && marks[j] == "X")
                     {
-                        marka.Add(new Mark()
+                        roundMarks.Add(new Mark()
                         {
                             Dance = Competition.Dances[j],
                             Judge = judge,
@@ -115,7 +115,7 @@ namespace TPSModel
                                 // rounds a non-"X" entry adds nothing.
                                 if (round == "F")
                                 {
-                                    marka.Add(new Mark()
+                                    roundMarks.Add(new Mark()
                                         {
                                             Dance = Competition.Dances[j],
                                             Judge = judge,

@@ -40,12 +40,12 @@ namespace TPSModel
         /// With a working path, the folder is emptied or created and every .dat file is copied
         /// there from tpspath; with a null path the files are read in place.
         /// </summary>
-        public Model(string tpspath, string path, string pathToInfFiles, int CodePage)
+        public Model(string tpspath, string path, string pathToInfFiles, int codePage)
         {            
             _dataPath = path;
             _tpsPath = tpspath;
             _infPath = pathToInfFiles;
-            _codePage = CodePage;            
+            _codePage = codePage;            
             Instance = this;
             Language = Languages.English;
             Competitions = new List<Competition>();
@@ -139,11 +139,11 @@ namespace TPSModel
             AgeGroups.Add("-", new TranslationElement("-", "", "", "-"));
             StartClasses.Add("-", new TranslationElement("-", "", "", "-"));
 
-            LoadInfFile((string.Format(@"{0}\TPSINF0.dat", _infPath)));
-            LoadInfFile((string.Format(@"{0}\TPSINF1.dat", _infPath)));
-            LoadInfFile((string.Format(@"{0}\TPSINF2.dat", _infPath)));
-            LoadInfFile((string.Format(@"{0}\TPSINF3.dat", _infPath)));
-            LoadInfFile((string.Format(@"{0}\TPSINF4.dat", _infPath)));
+            LoadInfFile(string.Format(@"{0}\TPSINF0.dat", _infPath));
+            LoadInfFile(string.Format(@"{0}\TPSINF1.dat", _infPath));
+            LoadInfFile(string.Format(@"{0}\TPSINF2.dat", _infPath));
+            LoadInfFile(string.Format(@"{0}\TPSINF3.dat", _infPath));
+            LoadInfFile(string.Format(@"{0}\TPSINF4.dat", _infPath));
         }
         
         private void LoadCompetitions()
@@ -162,11 +162,11 @@ namespace TPSModel
 
         private void LoadCompetition(int id, string file)
         {
-            StreamReader list = new StreamReader(file, Encoding.GetEncoding(_codePage));
+            StreamReader reader = new StreamReader(file, Encoding.GetEncoding(_codePage));
 
             // Only the first line is read here; the competition loads the rest itself.
-            var info = TPSSplitter(list.ReadLine());
-            list.Close();
+            var info = TPSSplitter(reader.ReadLine());
+            reader.Close();
             Competition comp = new Competition(id, info, _dataPath);
             comp.LoadData();
             Competitions.Add(comp);
@@ -174,14 +174,14 @@ namespace TPSModel
 
         private void LoadCouples()
         {
-            StreamReader list = new StreamReader(_dataPath + @"\_VaTn.dat", Encoding.GetEncoding(_codePage));
+            StreamReader reader = new StreamReader(_dataPath + @"\_VaTn.dat", Encoding.GetEncoding(_codePage));
             Couples = new List<Couple>();
-            while (list.EndOfStream == false)
+            while (reader.EndOfStream == false)
             {
-                var data = list.ReadLine();
+                var data = reader.ReadLine();
                 Couples.Add(new Couple(data));
             }
-            list.Close();
+            reader.Close();
         }
 
         /// <summary>
@@ -193,10 +193,10 @@ namespace TPSModel
             Officals = new List<Offical>();
             if (File.Exists(path) == false)
                 return;
-            StreamReader list = new StreamReader(path, Encoding.GetEncoding(_codePage));
-            while (list.EndOfStream == false)
+            StreamReader reader = new StreamReader(path, Encoding.GetEncoding(_codePage));
+            while (reader.EndOfStream == false)
             {
-                var data = list.ReadLine();
+                var data = reader.ReadLine();
                 var parts = TPSSplitter(data);
                 int minid = 0;
                 // A missing or non-numeric MIN leaves 0.
@@ -212,7 +212,7 @@ namespace TPSModel
 
                 Officals.Add(o);
             }
-            list.Close();
+            reader.Close();
         }
 
         public void SaveParticipants()
@@ -234,14 +234,14 @@ namespace TPSModel
         /// </summary>
         public static string[] TPSSplitter(string data)
         {            
-            List<String> secureParts = new List<string>();
+            List<String> parts = new List<string>();
             bool insideString = false;            
             String s = "";
             for (int i = 0; i < data.Length; i++)
             {
                 if (data[i] == ';' && insideString == false)
                 {
-                    secureParts.Add(s);
+                    parts.Add(s);
                     s = "";
                 }
                 else if (data[i] == '"')
@@ -251,9 +251,9 @@ namespace TPSModel
                 else
                     s += data[i];
             }
-            secureParts.Add(s);
+            parts.Add(s);
 
-            return secureParts.ToArray() ;
+            return parts.ToArray() ;
         }
 
         /// <summary>
