@@ -140,10 +140,10 @@ namespace General
                 int c = 0;
                 for (int i = 0; i < collection.Count; ++i)
                 {
-                    T i2 = collection[i];
-                    if (filter(i2))
+                    T sourceItem = collection[i];
+                    if (filter(sourceItem))
                     {
-                        if (i2.Equals(item)) return c;
+                        if (sourceItem.Equals(item)) return c;
                         ++c;
                     }
                 }
@@ -166,8 +166,8 @@ namespace General
             {
                 for (int i = 0; i < collection.Count; ++i)
                 {
-                    T i2 = collection[i];
-                    if (filter(i2))
+                    T sourceItem = collection[i];
+                    if (filter(sourceItem))
                     {
                         // Index k places the item right after the k-th visible item; with visible
                         // items at source 1 and 4, index 2 inserts at source 5.

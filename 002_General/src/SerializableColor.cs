@@ -61,7 +61,7 @@ namespace General
             set { a = value; }
         }
 
-        public System.Windows.Media.Color Color
+        public Color Color
         {
             // The cached Color is rebuilt from the bytes so it reflects channel setters and
             // deserialization.
