@@ -12,8 +12,8 @@ namespace General.Drawing
         /// Result is keyed by a string, each value a list of heats of participants.
         /// </summary>
         Dictionary<string, List<List<Participant>>> CreateDrawing(
-            List<Participant> Participants, 
+            List<Participant> participants, 
             List<DanceInRound> dances,
-            int HeatCount);
+            int heatCount);
     }
 }

@@ -34,7 +34,7 @@ namespace General.Razor
 
             // Registered before compiling so that dependencies of the generated template assembly
             // can be resolved when it is loaded; each instance adds another handler to the domain.
-            currentDomain.AssemblyResolve += new ResolveEventHandler(MyResolveEventHandler);
+            currentDomain.AssemblyResolve += new ResolveEventHandler(ResolveReferencedAssembly);
 
 
             _engine = SetupRazorEngine();
@@ -47,11 +47,10 @@ namespace General.Razor
         /// Only answers for assemblies this assembly itself references, matched by simple name
         /// (text before the first comma); anything else returns null so other resolvers can try.
         /// </summary>
-        private Assembly MyResolveEventHandler(object sender, ResolveEventArgs args)
+        private Assembly ResolveReferencedAssembly(object sender, ResolveEventArgs args)
         {
             if (args.RequestingAssembly != null)
                 System.Diagnostics.Debug.WriteLine(args.RequestingAssembly.FullName);
-            Assembly result;
             string path = "";
             Assembly execAssembly = Assembly.GetExecutingAssembly();
             AssemblyName[] references = execAssembly.GetReferencedAssemblies();
@@ -65,8 +64,7 @@ namespace General.Razor
             }
             if (!string.IsNullOrEmpty(path))
             {
-                result = Assembly.LoadFrom(path);
-                return result;
+                return Assembly.LoadFrom(path);
             }
             else
                 return null;
@@ -89,14 +87,14 @@ namespace General.Razor
             }
 
 
-            var obj = Activator.CreateInstance(type) as RazorTemplateBase;
-            if (obj == null)
+            var template = Activator.CreateInstance(type) as RazorTemplateBase;
+            if (template == null)
             {
                 System.Diagnostics.Debug.WriteLine("Could not construct RazorOutput.Template or it does not inherit from TemplateBase");
                 return;
             }
 
-            CurrentTemplate = obj;
+            CurrentTemplate = template;
         }
 
         private void CompileScript(string templateFile)
@@ -132,13 +130,13 @@ namespace General.Razor
             }
 
             // The assemblies are named by their local paths.
-            var outputAssembly = new CompilerParameters(new[] { 
+            var compilerParameters = new CompilerParameters(new[] { 
                 typeof(TransformTemplateEngine).Assembly.Location,
                 typeof(Qualified).Assembly.Location
             }, outputAssemblyName);
-            outputAssembly.ReferencedAssemblies.Add("System.dll");
-            outputAssembly.ReferencedAssemblies.Add("System.Core.dll");
-            var results = codeProvider.CompileAssemblyFromDom(outputAssembly, razorResult.GeneratedCode);
+            compilerParameters.ReferencedAssemblies.Add("System.dll");
+            compilerParameters.ReferencedAssemblies.Add("System.Core.dll");
+            var results = codeProvider.CompileAssemblyFromDom(compilerParameters, razorResult.GeneratedCode);
             
 
             if (results.Errors.HasErrors)
@@ -172,8 +170,7 @@ namespace General.Razor
             host.NamespaceImports.Add("Helpers");
             host.NamespaceImports.Add("System.Linq");
 
-            var engine = new RazorTemplateEngine(host);
-            return engine;
+            return new RazorTemplateEngine(host);
         }
 
         /// <summary>

@@ -51,8 +51,8 @@ namespace General.WdsfApi
             CheckOfficialsRegistered(round);
             CheckParticipantsRegistered(round);
             // Fetched after registration, so couples registered in this call are found.
-            IList<ParticipantCouple> WdsfParticipants = _apiClient.GetCoupleParticipants(_wdsfId);
-            UpdateResults(round,WdsfParticipants);
+            IList<ParticipantCouple> wdsfParticipants = _apiClient.GetCoupleParticipants(_wdsfId);
+            UpdateResults(round,wdsfParticipants);
           return _log.ToString();
       }
 
@@ -65,7 +65,7 @@ namespace General.WdsfApi
               int count = participants.Count;
               int i = 0;
 
-              string roundName = getWdsfRoundName(round);
+              string roundName = GetWdsfRoundName(round);
 
               // Progress counts against the WDSF participant count, not the number of qualified
               // couples, so the two can differ.
@@ -80,10 +80,10 @@ namespace General.WdsfApi
 
                   // Any existing entry for this round name is dropped so the round is replaced
                   // rather than duplicated.
-                  Wdsf.Api.Client.Models.Round round1 = wdsfResult.Rounds.SingleOrDefault(a => a.Name == roundName);
-                  if (round1 != null)
+                  Wdsf.Api.Client.Models.Round existingRound = wdsfResult.Rounds.SingleOrDefault(a => a.Name == roundName);
+                  if (existingRound != null)
                   {
-                      wdsfResult.Rounds.Remove(round1);
+                      wdsfResult.Rounds.Remove(existingRound);
                   }
 
                   Wdsf.Api.Client.Models.Round wdsfRound = new Wdsf.Api.Client.Models.Round {Name = roundName};
@@ -195,7 +195,7 @@ namespace General.WdsfApi
       /// WDSF round names: first round "1", redance "R", final "F". When a round of type 2 exists,
       /// later numbered rounds shift down by one, e.g. round 3 becomes "2".
       /// </summary>
-      private string getWdsfRoundName(Round round)
+      private string GetWdsfRoundName(Round round)
       {
           if (round.Number == 1)
               return "1";
@@ -231,7 +231,7 @@ namespace General.WdsfApi
 
       private void RegisterParticipant(Participant participant)
       {
-         ParticipantCoupleDetail pd = new ParticipantCoupleDetail
+         ParticipantCoupleDetail participantDetail = new ParticipantCoupleDetail
          {
             CompetitionId = _wdsfId,
             CoupleId = participant.Couple.ExternalId,
@@ -239,10 +239,10 @@ namespace General.WdsfApi
          };
           try
           {
-              Uri uri = _apiClient.SaveCoupleParticipant(pd);
+              Uri uri = _apiClient.SaveCoupleParticipant(participantDetail);
               // The save returns only a location; the stored record is read back to obtain its id.
-              pd = _apiClient.Get<ParticipantCoupleDetail>(uri);
-              participant.ExternalId = pd.Id.ToString();
+              participantDetail = _apiClient.Get<ParticipantCoupleDetail>(uri);
+              participant.ExternalId = participantDetail.Id.ToString();
               // Saved per participant so a later failure does not lose registrations already made.
               _context.SaveChanges();
           }

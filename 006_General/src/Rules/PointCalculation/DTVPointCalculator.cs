@@ -60,8 +60,8 @@ namespace General.Rules.PointCalculation
                 return;
             }
 
-            var lpants = participants.Where(p=>p.Class != null && p.Class.OrderWhenCombined == participant.Class.OrderWhenCombined);
-            CalculatePointsUncombined(lpants, participant);
+            var sameClassParticipants = participants.Where(p=>p.Class != null && p.Class.OrderWhenCombined == participant.Class.OrderWhenCombined);
+            CalculatePointsUncombined(sameClassParticipants, participant);
         }
 
         private void CalculatePointsCombinedAgeGroup(IEnumerable<Participant> participants, Participant participant, IEnumerable<AgeGroup> agegroups)
@@ -70,8 +70,8 @@ namespace General.Rules.PointCalculation
             // later age groups count against everyone.
             if (participant.AgeGroup.OrderWhenCombined == agegroups.First().OrderWhenCombined)
             {
-                var lpants = participants.Where(p=>p.AgeGroup.OrderWhenCombined == participant.AgeGroup.OrderWhenCombined);
-                CalculatePointsUncombined(lpants, participant);
+                var sameAgeGroupParticipants = participants.Where(p=>p.AgeGroup.OrderWhenCombined == participant.AgeGroup.OrderWhenCombined);
+                CalculatePointsUncombined(sameAgeGroupParticipants, participant);
                 return;
             }
             

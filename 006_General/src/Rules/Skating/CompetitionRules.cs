@@ -306,7 +306,7 @@ namespace General.Rules.Skating
             // Only the couples in this tie are cleared, so their ranks are worked out again from
             // this column.
             ClearRanks(rule6Candidates);
-            var tie650s = new List<TiedRanks>();
+            var rule6Ties = new List<TiedRanks>();
 
             // De aantallen dan per aantal in een lijst plaatsen (als er 3 op 3-0 staan bv.  +  2 op 4-1) = [3 , 2]
             // dan kleinste aantal rankings eerst toekennen, in dit geval dus de 3 rankings gelijk aan eerdere rank uit de vorige Rule
@@ -342,7 +342,7 @@ namespace General.Rules.Skating
                     // More than 1, add them for rule7 so calculating find errors in logic earlier (and not overwrite rankings)
                     // @see rule7a tiedRanks.ForEach as it is fixed
                     // Oplossing: Include lower ranks calculation if any 'equal distributed'
-                    tie650s.Add(new TiedRanks { Finalists = sameMajority, Rank = rank, CalculationIndex = calculationIndex });
+                    rule6Ties.Add(new TiedRanks { Finalists = sameMajority, Rank = rank, CalculationIndex = calculationIndex });
 
                     // same amount of ranks for 2 or more participants found
                     // giving 1 rank and incresing it per finalist
@@ -350,7 +350,7 @@ namespace General.Rules.Skating
                 }
             }
 
-            return tie650s;
+            return rule6Ties;
 
         }
         #endregion
@@ -657,8 +657,7 @@ namespace General.Rules.Skating
             foreach (var rankCount in allRankCounts)
             {
                 // kandidaten met zelfde aantal in reeks 
-                var candidatesSameAmount = rule10aCandidates.Where(c => c.Ranks.Count(w => w <= rankLimit) == rankCount).ToList();
-                var candidates = candidatesSameAmount;
+                var candidates = rule10aCandidates.Where(c => c.Ranks.Count(w => w <= rankLimit) == rankCount).ToList();
 
                 foreach (var candidate in candidates)
                 {
@@ -667,9 +666,9 @@ namespace General.Rules.Skating
                     candidate.Sums[rankLimit - 1] = candidate.Ranks.Where(r => r <= rankLimit).Sum();
                 }
 
-                var lastDance = candidates.Count == 1;
+                var singleCandidate = candidates.Count == 1;
 
-                if (lastDance)
+                if (singleCandidate)
                 {
                     var result = candidates.First();
                     result.IsResolved = true;
