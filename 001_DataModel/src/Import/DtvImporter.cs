@@ -24,12 +24,11 @@ namespace DataModel.Import
 
         public IEnumerable<ImportViewModel> ImportFile(ScrutinusContext context, string filename, Competition defaultCompetition)
         {
-            var competition = context.Competitions.ToList();
+            var competitions = context.Competitions.ToList();
             var couples = context.Couples.ToList();
             var retValue = new List<ImportViewModel>();
 
-            string[] file;
-            file = File.ReadAllLines( filename );
+            string[] file = File.ReadAllLines( filename );
             // Progress is reported per line, so a file of 200 lines gives 200 status updates
             // before the report is removed.
             for ( var t = 0; t < file.Length; t++ )
@@ -66,7 +65,7 @@ namespace DataModel.Import
                     status.RegisterCouple = data[2] == "1";
                     // Competitions are matched by ExternalId in the first field only; no match
                     // sets State to 1.
-                    status.Competition = competition.FirstOrDefault( c => c.ExternalId == data[0] );
+                    status.Competition = competitions.FirstOrDefault( c => c.ExternalId == data[0] );
                     if ( status.Competition == null )
                     {
                         status.State = 1;

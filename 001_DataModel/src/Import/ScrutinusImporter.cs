@@ -25,11 +25,10 @@ namespace DataModel.Import
         /// </summary>
         public IEnumerable<ImportViewModel> ImportFile(ScrutinusContext context, string filename, Competition defaultCompetition )
         {
-            var competition = context.Competitions.ToList();
+            var competitions = context.Competitions.ToList();
             var couples = context.Couples.ToList();
            
-            string[] file;
-            file = File.ReadAllLines( filename );
+            string[] file = File.ReadAllLines( filename );
             var retValue = new List<ImportViewModel>();
             for ( var i = 0; i < file.Length; ++i )
             {
@@ -51,7 +50,7 @@ namespace DataModel.Import
 
                     retValue.Add(status);
 
-                    status.Competition = competition.FirstOrDefault( c => c.ExternalId == data[0] );
+                    status.Competition = competitions.FirstOrDefault( c => c.ExternalId == data[0] );
                     if ( status.Competition == null )
                     {
                         status.State = 1;

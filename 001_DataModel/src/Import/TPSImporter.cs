@@ -26,12 +26,11 @@ namespace DataModel.Import
         /// </summary>
         public IEnumerable<ImportViewModel> ImportFile( ScrutinusContext context, string filename, Competition defaultCompetition )
         {
-            var competition = context.Competitions.ToList();
+            var competitions = context.Competitions.ToList();
             var couples = context.Couples.ToList();
             var retValue = new List<ImportViewModel>();
 
-            string[] file;
-            file = File.ReadAllLines( filename, Encoding.Default );
+            string[] file = File.ReadAllLines( filename, Encoding.Default );
             for ( var t = 0; t < file.Length; t++ )
             {
                 reportProgress.ReportStatus( "Reading file", t, file.Length );
@@ -51,7 +50,7 @@ namespace DataModel.Import
 
                     retValue.Add( status );
 
-                    status.Competition = competition.FirstOrDefault( c => c.ExternalId == data[0] );
+                    status.Competition = competitions.FirstOrDefault( c => c.ExternalId == data[0] );
                     if ( status.Competition == null )
                     {
                         status.State = 1;

@@ -18,7 +18,7 @@ namespace DataModel.Import
 
         public IEnumerable<ImportViewModel> ImportFile(ScrutinusContext context, string filename, Competition defaultCompetition)
         {
-            var competition = context.Competitions.ToList();
+            var competitions = context.Competitions.ToList();
             var couples = context.Couples.ToList();
             var reader = new StreamReader(filename, Encoding.Default);
             var retValue = new List<ImportViewModel>();
@@ -51,7 +51,7 @@ namespace DataModel.Import
 
                     // Competition lookup by the first field can set State 1, although the
                     // competition is then replaced by the default.
-                    status.Competition = competition.FirstOrDefault( c => c.ExternalId == data[0] );
+                    status.Competition = competitions.FirstOrDefault( c => c.ExternalId == data[0] );
                     if ( status.Competition == null )
                     {
                         status.State = 1;

@@ -41,7 +41,7 @@ namespace DataModel.ModelHelper
                 }
 
                 // Reset per dance, so heat numbering restarts at 0 for each dance.
-                int c = 0;
+                int heatNumber = 0;
                 foreach (List<Participant> heat in thisDance)
                 {
                     foreach (Participant p in heat)
@@ -53,14 +53,14 @@ namespace DataModel.ModelHelper
                         {
                             Participant = p,
                             DanceRound = d,
-                            Heat = c,
+                            Heat = heatNumber,
                             Round = context.Rounds.Single(r => r.Id == roundId)
                         };
                         context.Drawings.Add(drawing);
                     }
                     // Incremented after each inner list, even an empty one, so an empty heat still
                     // takes a heat number.
-                    c++;
+                    heatNumber++;
                 }
 
             }

@@ -560,8 +560,8 @@ namespace DataModel.Models
             }
             else
             {
-                Competition otherCompetiton = obj as Competition;
-                return otherCompetiton.Id == this.Id;
+                Competition otherCompetition = obj as Competition;
+                return otherCompetition.Id == this.Id;
             }
         }
 

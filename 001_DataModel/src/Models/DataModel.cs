@@ -810,7 +810,7 @@ namespace DataModel.Models
 						if (this.Number == 1)
 						{
 							// First Round
-							if (this.RoundType.Id == 4) // Final
+							if (this.RoundType.Id == (int)RoundTypes.Final)
 							{
 								return "Finale";
 							}
@@ -822,7 +822,7 @@ namespace DataModel.Models
 						else
 						{
 							// other round
-							bool isRedannceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
+							bool isRedanceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
 							// Rounds without a RoundType are skipped here. A redance or F2 round
 							// fills the second slot, so intermediate rounds count two behind the
 							// number. For example, round 4 is "2. Zwischenrunde" with one of them
@@ -832,7 +832,7 @@ namespace DataModel.Models
 							if (this.Number == 2)
 							{
 								// Second Round
-								if (isRedannceRoundAvailable)
+								if (isRedanceRoundAvailable)
 								{
 									// Redance 2.
 									return "Redance";
@@ -842,7 +842,7 @@ namespace DataModel.Models
 									// 2. Vorrunde
 									return "2. Vorrunde";
 								}
-								else if (this.RoundType.Id == 4)
+								else if (this.RoundType.Id == (int)RoundTypes.Final)
 								{
 									// Finale
 									return "Finale";
@@ -853,12 +853,12 @@ namespace DataModel.Models
 							else
 							{
 								// all other
-								if (this.RoundType.Id == 4)
+								if (this.RoundType.Id == (int)RoundTypes.Final)
 								{
 									// Finale
 									return "Finale";
 								}
-								else if (isRedannceRoundAvailable || isF2RoundAvailable)
+								else if (isRedanceRoundAvailable || isF2RoundAvailable)
 								{
 									//-2
 									return string.Format("{0}. Zwischenrunde", (this.Number - 2));
@@ -876,7 +876,7 @@ namespace DataModel.Models
 						if (this.Number == 1)
 						{
 							// First Round
-							if (this.RoundType.Id == 4) // Final
+							if (this.RoundType.Id == (int)RoundTypes.Final)
 							{
 								return "Final";
 							}
@@ -888,7 +888,7 @@ namespace DataModel.Models
 						else
 						{
 							// other round
-							bool isRedannceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
+							bool isRedanceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
 							// In English, the numbering counts one lower when a redance or F2
 							// round exists. For example, round 4 is "3. Round" with one and "4.
 							// Round" without. Number 2 is named from those two flags alone.
@@ -897,7 +897,7 @@ namespace DataModel.Models
 							if (this.Number == 2)
 							{
 								// Second Round
-								if (isRedannceRoundAvailable)
+								if (isRedanceRoundAvailable)
 								{
 									// Redance 2.
 									return "Redance";
@@ -913,12 +913,12 @@ namespace DataModel.Models
 							else
 							{
 								// all other
-								if (this.RoundType.Id == 4)
+								if (this.RoundType.Id == (int)RoundTypes.Final)
 								{
 									// Final
 									return "Final";
 								}
-								else if (isRedannceRoundAvailable || isF2RoundAvailable)
+								else if (isRedanceRoundAvailable || isF2RoundAvailable)
 								{
 									return string.Format("{0}. Round", (this.Number - 1));
 								}
@@ -964,9 +964,9 @@ namespace DataModel.Models
 				else
 				{
 					// Redance any?
-					bool isRedannceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
+					bool isRedanceRoundAvailable = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
 
-					if (this.Number > 1 && isRedannceRoundAvailable)
+					if (this.Number > 1 && isRedanceRoundAvailable)
 					{
 						return string.Format("{0}", (this.Number - 1));
 					}

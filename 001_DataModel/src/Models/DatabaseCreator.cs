@@ -12,9 +12,9 @@ namespace DataModel.Models
     {
         private string _xmlResourcename;
 
-        public DatabaseCreator( string xmlRuleFile)
+        public DatabaseCreator( string xmlResourceName)
         {
-            _xmlResourcename = xmlRuleFile;
+            _xmlResourcename = xmlResourceName;
         }
 
         public void LoadFromXml(ScrutinusContext context,string initialContent)
@@ -54,9 +54,9 @@ namespace DataModel.Models
                 {
                     // Each line needs a name and a code separated by a tab. Extra columns are
                     // ignored, but a line without a tab, including a blank one, throws on st[1].
-                    var st = reader.ReadLine().Split('\t');
+                    var fields = reader.ReadLine().Split('\t');
                     
-                    context.CountryCodes.Add(new CountryCode { LongName = st[0], IocCode = st[1] });
+                    context.CountryCodes.Add(new CountryCode { LongName = fields[0], IocCode = fields[1] });
                 }
             }
             context.SaveChanges();

@@ -148,7 +148,7 @@ namespace DataModel.Models {
       set {
         // This is a reference comparison that skips any overloaded ==. A distinct but equal
         // participant instance still raises the event; the same instance does not.
-        if (((object)_participant != (object)value)) {
+        if ((_participant != value)) {
           _participant = value;
           OnPropertyChanged("Participant");
         }
@@ -159,7 +159,7 @@ namespace DataModel.Models {
         return this._round;
       }
       set {
-        if (((object)_round != (object)value)) {
+        if ((_round != value)) {
           _round = value;
           OnPropertyChanged("Round");
         }
@@ -170,7 +170,7 @@ namespace DataModel.Models {
         return this._dance;
       }
       set {
-        if (((object)_dance != (object)value)) {
+        if ((_dance != value)) {
           _dance = value;
           OnPropertyChanged("Dance");
         }
@@ -185,7 +185,7 @@ namespace DataModel.Models {
         return this._judge;
       }
       set {
-        if (((object)_judge != (object)value)) {
+        if ((_judge != value)) {
           _judge = value;
           OnPropertyChanged("Judge");
         }

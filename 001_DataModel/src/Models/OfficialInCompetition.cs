@@ -27,7 +27,7 @@ namespace DataModel.Models {
         this._externalId = value;
       }
     }
-    [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+    [Required]
     public virtual Role Role {
       get {
         return this._role;
@@ -36,7 +36,7 @@ namespace DataModel.Models {
         this._role = value;
       }
     }
-    [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+    [Required]
     public virtual Competition Competition {
       get {
         return this._competition;
@@ -45,7 +45,7 @@ namespace DataModel.Models {
         this._competition = value;
       }
     }
-    [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+    [Required]
     public virtual Official Official {
       get {
         return this._official;

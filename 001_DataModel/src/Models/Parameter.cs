@@ -29,8 +29,8 @@ namespace DataModel.Models {
     /// MaxLength without a length asks for the provider's maximum size. With the image column type,
     /// the byte array is stored with no length limit.
     /// </summary>
-    [System.ComponentModel.DataAnnotations.MaxLengthAttribute()]
-    [System.ComponentModel.DataAnnotations.Schema.ColumnAttribute(TypeName="image")]
+    [MaxLength]
+    [Column(TypeName="image")]
     public byte[] SerializedValue {
       get {
         return this._serializedValue;

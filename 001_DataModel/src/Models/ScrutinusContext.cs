@@ -144,11 +144,10 @@ namespace DataModel.Models
             }
             catch (Exception ex)
             {
-                Debug.WriteLine("Excption serializing object: " + ex.Message);
+                Debug.WriteLine("Exception serializing object: " + ex.Message);
                 throw;
             }
 
-            var b = memstream.GetBuffer();
             // Find the parameter in the database
             var parameter = Parameters.SingleOrDefault(p => p.ParameterName == parameterName);
             if (parameter == null)
@@ -158,7 +157,7 @@ namespace DataModel.Models
                 Parameters.Add(parameter);
             }
 
-            parameter.SerializedValue = b;
+            parameter.SerializedValue = memstream.GetBuffer();
             this.SaveChanges();
         }
 
@@ -173,8 +172,7 @@ namespace DataModel.Models
 
             var memstream = new MemoryStream(parameter.SerializedValue);
             var formatter = new BinaryFormatter { Binder = new ParameterBinder(typeof(T)) };
-            T value = (T)formatter.Deserialize(memstream);
-            return value;    
+            return (T)formatter.Deserialize(memstream);
         }
 
         /// <summary>
@@ -216,8 +214,7 @@ namespace DataModel.Models
 
         public static ScrutinusContext GetNewScrutinusContext()
         {
-            ScrutinusContext scrutinusContext = new ScrutinusContext();
-            return scrutinusContext;
+            return new ScrutinusContext();
         }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)

@@ -158,8 +158,8 @@ namespace DataModel.Models
                     String[] ids = node.Attributes["Classes"].Value.Split(',');
                     foreach (var id in ids)
                     {
-                        int id_parsed = int.Parse(id);
-                        var cls = context.Classes.Single(c => c.Id == id_parsed);
+                        int parsedId = int.Parse(id);
+                        var cls = context.Classes.Single(c => c.Id == parsedId);
                         t.Classes.Add(cls);
                     }
                 }
@@ -177,11 +177,11 @@ namespace DataModel.Models
                 t.RoundType = context.RoundTypes.Single(r => r.Id == firstRoundTypeId);
                 if (node.Attributes["DefaultNumberOfMarks"] != null)
                 {
-                    MarkNumberType mnt = MarkNumberType.Undefined;
+                    MarkNumberType numberOfMarks = MarkNumberType.Undefined;
                     // An unparseable value leaves MarkNumberType.Undefined, because TryParse sets
                     // the out value to default and the return value is ignored.
-                    Enum.TryParse(node.Attributes["DefaultNumberOfMarks"].Value, out mnt);
-                    t.DefaultNumberOfMarks = mnt;
+                    Enum.TryParse(node.Attributes["DefaultNumberOfMarks"].Value, out numberOfMarks);
+                    t.DefaultNumberOfMarks = numberOfMarks;
                 }
                 context.CompetitionRules.Add(t);
             }
@@ -265,9 +265,9 @@ namespace DataModel.Models
                     int idOut = -1;
                     if (int.TryParse(ids[i], out idOut))
                     {
-                        var rs = context.Roles.SingleOrDefault(r => r.Id == idOut);
-                        if (rs != null)
-                            o.Roles.Add(rs);
+                        var role = context.Roles.SingleOrDefault(r => r.Id == idOut);
+                        if (role != null)
+                            o.Roles.Add(role);
 
                     }
 
@@ -290,14 +290,14 @@ namespace DataModel.Models
 
                 int sectionId = int.Parse(node.Attributes["SectionId"].Value),
                     competitionTypeId = int.Parse(node.Attributes["CompetitionTypeId"].Value),
-                    AgeGroupId = int.Parse(node.Attributes["AgeGroupId"].Value),
+                    ageGroupId = int.Parse(node.Attributes["AgeGroupId"].Value),
                     classId = int.Parse(node.Attributes["ClassId"].Value);
                 Competition t = LoadType<Competition>(node);
                 t.Section = context.Sections.Single(s => s.Id == sectionId);
                 // Every competition is attached to the first event found, whatever the XML says.
                 t.Event = context.Events.First();
                 t.CompetitionType = context.CompetitionTypes.Single(c => c.Id == competitionTypeId);
-                t.AgeGroup = context.AgeGroups.Single(a => a.Id == AgeGroupId);
+                t.AgeGroup = context.AgeGroups.Single(a => a.Id == ageGroupId);
                 t.Class = context.Classes.Single(c => c.Id == classId);
                 // ExternalId is required. It is set explicitly because LoadType skips it, since
                 // its name ends in "Id".
