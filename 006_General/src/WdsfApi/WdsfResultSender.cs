@@ -203,7 +203,7 @@ namespace General.WdsfApi
               return "R";
           if (round.RoundType.IsFinal)
               return "F";
-          if (round.Competition.Rounds.Any(r=>r.RoundType.Id == 2))
+          if (round.Competition.Rounds.Any(r=>r.RoundType.Id == (int)RoundTypes.Redance))
           {
               return (round.Number - 1).ToString();   
           }
