@@ -76,13 +76,13 @@ namespace mobileControl
 			CommunicationHandler.SendStart(judge.DeviceId, competition.Id);
 		}
 
-		private void bntMoveJudge_Click(object sender, RoutedEventArgs e)
+		private void btnMoveJudge_Click(object sender, RoutedEventArgs e)
 		{
 			var window = new MoveJudge(competition, judge);
 			window.ShowDialog();
 		}
 
-		private void bntClose_Click(object sender, RoutedEventArgs e)
+		private void btnClose_Click(object sender, RoutedEventArgs e)
 		{
 			Close();
 		}

@@ -68,7 +68,7 @@ namespace mobileControl
 					}
 					return;
 
-				case "btnUnsassign":
+				case "btnUnassign":
 					if (ListJudges.SelectedItem == null)
 						return;
 					break;
@@ -122,7 +122,7 @@ namespace mobileControl
 
 				devices.Remove(device);
 			}
-			else if (name == "btnUnsassign")
+			else if (name == "btnUnassign")
 			{
 				var judge = (Judge)ListJudges.SelectedItem;
 				if (judge.Device != null)

@@ -66,7 +66,7 @@ namespace mobileControl
         /// <summary>
         /// Does the same for the right grid, feeding SelectionListRemove for the &lt;&lt; command.
         /// </summary>
-        private void SelectdDevices_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void SelectedDevices_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             foreach (object item in e.AddedItems)
             {

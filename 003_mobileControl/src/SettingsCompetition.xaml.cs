@@ -38,7 +38,7 @@ namespace mobileControl
             this.Close();
         }
 
-        private void bntCancel_Click(object sender, RoutedEventArgs e)
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             _competition.MarksFrom = oldFrom;
             _competition.MarksTo = oldUntil;
